@@ -1,0 +1,7 @@
+public enum Store
+{
+    AppStore,
+    GooglePlay,
+    Tstore,
+    SamSung
+}
