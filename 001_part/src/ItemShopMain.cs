@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using helpers;
 
 /// <summary>
 /// Pre-game item shop: six item buttons, four selection slots, and a countdown that starts the game

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using helpers;
 
 /// <summary>
 /// Shows last week's friend ranking; its confirm button moves on to the main ranking and then the

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using helpers;
 
 /// <summary>
 /// Level-up popup: scales the pieces in with spring tweens, then shows the level, the gold reward

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using helpers;
 
 /// <summary>
 /// Inbox of received hearts, holiday gifts and system gifts, with a "receive all" button.

@@ -110,7 +110,7 @@ public class StartBtn : MonoBehaviour
 		alphaHeart.gameObject.transform.position = go.transform.position;
 		// This is the same clamp as in OnClick, because heartPosition is indexed by count - 1.
 		if(useTimeHeartCount > 5) useTimeHeartCount = 6;
-		go.transform.position = heartSlot.heartPosition[useTimeHeartCount -1];
+		go.transform.position = (Vector3)heartSlot.heartPosition[useTimeHeartCount -1];
 	}
 	
 	public void HideHeart()

@@ -439,6 +439,11 @@ public class PandoraManager : MonoBehaviour
         activity.Call("sendKakaoMessage", long.Parse(userID), msg, state);
     }
 
+    public void kakaoSendRoomMessage(string chatroomId, string msg, string state)
+    {
+        activity.Call("sendKakaoRoomMessage", long.Parse(chatroomId), msg, state);
+    }
+
     public void kakaoGetExecuteStr()
     {
         activity.Call("getExecuteURL");
