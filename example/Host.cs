@@ -79,7 +79,7 @@ public class Host
 		return !EngineHost.quitRequested;
 	}
 
-	/// <summary>The active objects that show something: label texts, sprite colours, buttons.</summary>
+	/// <summary>The objects that are active with all their parents, with label texts, sprite colours and buttons.</summary>
 	public static string Show()
 	{
 		StringBuilder sb = new StringBuilder("[show] t=" + Time.time.ToString("F2", CultureInfo.InvariantCulture) + "\n");
@@ -101,7 +101,7 @@ public class Host
 			if (color is Color) what.Append(" alpha=" + ((Color)color).a.ToString("F2", CultureInfo.InvariantCulture));
 			if (c.GetType().GetMethod("OnClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null) what.Append(" [button]");
 		}
-		if (what.Length > 0 || depth == 0) sb.Append(new string(' ', depth * 2)).Append(go.name).Append(what).Append('\n');
+		sb.Append(new string(' ', depth * 2)).Append(go.name).Append(what).Append('\n');
 		foreach (Transform child in go.transform) ShowTree(child.gameObject, depth + 1, sb);
 	}
 

@@ -87,7 +87,7 @@ public static class SceneStandIn
 				{
 					int n = SceneTable.Length(t.Name, f.Name);
 					Array arr = Array.CreateInstance(ft.GetElementType(), n);
-					for (int i = 0; i < n; i++) arr.SetValue(Blank(ft.GetElementType(), c, f.Name + "_" + i), i);
+					for (int i = 0; i < n; i++) arr.SetValue(ft.GetElementType() == typeof(string) ? "" : Blank(ft.GetElementType(), c, f.Name + "_" + i), i);
 					value = arr;
 				}
 				else if ((object)(value as Object) == null && value == null) value = Blank(ft, c, f.Name);

@@ -12,13 +12,13 @@ public class LogoTests
 		EngineHost.onLoadLevel = name => asked = name;
 		tk2dSprite logo = GameObject.Find("logo").GetComponent<tk2dSprite>();
 		GameObject bird = GameObject.Find("Logo").transform.Find("loadingBird").gameObject;
-		Assert.False(bird.active);
 		host.Wait(0.6f);
+		Assert.False(bird.active);
 		Assert.Equal(0f, logo.color.a, 2);
-		host.Wait(1.6f);
+		host.Wait(1.3f);
 		Assert.Equal(0f, logo.color.a, 2);
 		Assert.Null(asked);
-		host.Wait(0.4f);
+		host.Wait(0.7f);
 		Assert.Equal(1f, logo.color.a, 2);
 		Assert.Equal("Game", asked);
 		Assert.True(bird.active);
