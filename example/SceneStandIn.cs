@@ -1,7 +1,8 @@
 // The scene stand-in (the host's part, not the engine): scenes are not written. Loading a scene creates
 // its root components, then fills every serialized reference the scene would have set with a blank
-// object named after the field, shares the one instance of each of the game's screen components, and
-// adds from SceneTable only what a scene held that the code cannot work without.
+// object named after the field, shares the one instance of each of the game's screen components (the roots
+// and the components the roots point at), and adds from SceneTable only what a scene held that the code
+// cannot work without.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,6 +14,7 @@ public static class SceneStandIn
 {
 	static readonly Dictionary<Type, Component> shared = new Dictionary<Type, Component>();
 	static readonly HashSet<Component> filled = new HashSet<Component>();
+	static readonly HashSet<Type> screens = new HashSet<Type>();
 
 	/// <summary>Destroys the scene loaded before, builds scene <paramref name="name"/> and runs Awake on it.</summary>
 	public static void Load(string name)
@@ -20,6 +22,13 @@ public static class SceneStandIn
 		EngineHost.UnloadScene();
 		shared.Clear();
 		filled.Clear();
+		screens.Clear();
+		foreach (Type t in SceneTable.Roots(name))
+		{
+			screens.Add(t);
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+				if (typeof(Component).IsAssignableFrom(f.FieldType) && !SceneTable.IsPlugin(f.FieldType)) screens.Add(f.FieldType);
+		}
 		Application.loadedLevelName = name;
 		EngineHost.loading = true;
 		List<Component> roots = new List<Component>();
@@ -46,7 +55,7 @@ public static class SceneStandIn
 		GameObject go = new GameObject(objectName);
 		go.transform.parent = parent;
 		Component c = t == typeof(Transform) ? go.transform : go.GetComponent(t) ?? go.AddComponent(t);
-		foreach (Type extra in SceneTable.ComponentsOn(objectName)) if (go.GetComponent(extra) == null) go.AddComponent(extra);
+		foreach (Type extra in SceneTable.ComponentsOn(PathOf(go.transform))) if (go.GetComponent(extra) == null) go.AddComponent(extra);
 		foreach (Component each in go.GetComponentsInChildren<Component>(true)) if (!SceneTable.IsPlugin(each.GetType())) Fill(each);
 		return c;
 	}
@@ -57,19 +66,21 @@ public static class SceneStandIn
 		{
 			GameObject go = new GameObject(fieldName);
 			go.transform.parent = owner.transform;
-			foreach (Type extra in SceneTable.ComponentsOn(fieldName)) Fill(go.AddComponent(extra));
+			foreach (Type extra in SceneTable.ComponentsOn(PathOf(go.transform))) Fill(go.AddComponent(extra));
 			if (SceneTable.IsPrefab(fieldName)) EngineHost.MakeAsset(go);
 			return go;
 		}
 		if (typeof(Component).IsAssignableFrom(type))
 		{
-			if (!SceneTable.IsPlugin(type) && !SceneTable.IsPrefab(fieldName)) return Instance(type, null, type.Name);
+			if (screens.Contains(type) && !SceneTable.IsPrefab(fieldName)) return Instance(type, null, type.Name);
 			Component c = New(type, owner.transform, fieldName);
 			if (SceneTable.IsPrefab(fieldName)) EngineHost.MakeAsset(c.gameObject);
 			return c;
 		}
 		return null;
 	}
+
+	static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
 
 	/// <summary>Fills the serialized fields of one component that the scene would have set.</summary>
 	public static void Fill(Component c)

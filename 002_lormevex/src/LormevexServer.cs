@@ -188,11 +188,13 @@ public class LormevexServer : MonoBehaviour {
         // so a late reply is never parsed.
         if (temTimer >= severTimeOutDelay)
         {
+            keepPurchase(sData + "|" + signature + "|" + target);
             ServerError(cmd, 10001);
             www.Dispose();
         }
         else if (www.error != null)
         {
+            keepPurchase(sData + "|" + signature + "|" + target);
             ServerError(cmd, 10001);
         }
         else if (www.isDone)
@@ -268,6 +270,49 @@ public class LormevexServer : MonoBehaviour {
                 PandoraManager.instance.iapConfirmNotification(string.Join(",", notificationList.ToArray()));
             }
         }
+    }
+
+    /// <summary>
+    /// Receipts of paid purchases whose PAYMENT got no answer, kept in PlayerPrefs as
+    /// "signedData|signature|giftTarget" lines until purchaseCheck sends them again.
+    /// </summary>
+    public List<string> getPuchasedList()
+    {
+        List<string> list = new List<string>();
+        foreach (string receipt in PlayerPrefs.GetString("PurchasedList").Split('\n'))
+        {
+            if (receipt != string.Empty) list.Add(receipt);
+        }
+        return list;
+    }
+
+    private void keepPurchase(string receipt)
+    {
+        List<string> list = getPuchasedList();
+        list.Add(receipt);
+        PlayerPrefs.SetString("PurchasedList", string.Join("\n", list.ToArray()));
+    }
+
+    /// <summary>
+    /// Sends one kept receipt as a PAYMENT again. It leaves the list now and is kept again if this
+    /// attempt gets no answer either.
+    /// </summary>
+    public void purchaseCheck(string receipt)
+    {
+        List<string> list = getPuchasedList();
+        list.Remove(receipt);
+        PlayerPrefs.SetString("PurchasedList", string.Join("\n", list.ToArray()));
+        int targetAt = receipt.LastIndexOf('|');
+        int signatureAt = receipt.LastIndexOf('|', targetAt - 1);
+        StartCoroutine(_itemServerAuth(receipt.Substring(0, signatureAt), receipt.Substring(signatureAt + 1, targetAt - signatureAt - 1), receipt.Substring(targetAt + 1)));
+    }
+
+    /// <summary>
+    /// A gift of gold from the player's own gold to a friend, who finds it among the gifts at login.
+    /// </summary>
+    public void sendGift(string uid, int gold)
+    {
+        request("GIFTGOLDTO", "K042", uid, "K033", gold.ToString());
     }
 
     public void sendGift(string itemName, string uid)
@@ -562,6 +607,33 @@ public class LormevexServer : MonoBehaviour {
                 lormevex.GAME_DATA.resetLiftTime = int.Parse(data["K047"]);
                 lormevex.GAME_DATA.resetLiftDate = System.DateTime.Now;
                 lormevex.GAME_DATA.premiumHeartN = int.Parse(data["K099"]);
+                lormevex.GAME_DATA.localUser.lastWeekScore = int.Parse(data["K018"]);
+                lormevex.GAME_DATA.kakaoMsgN = int.Parse(data["K078"]);
+                lormevex.GAME_DATA.isAgreed = data["K073"] == "Y";
+                // K079 is empty unless a new week began since the last login.
+                lormevex.GAME_DATA.resetRecordMsg = data["K079"];
+
+                /*
+                 * Texts and links the screens show, set on the server
+                 */
+                lormevex.GAME_DATA.todayTip = data["K072"];
+                lormevex.GAME_DATA.policyURL = data["K074"];
+                lormevex.GAME_DATA.couponURL = data["K075"];
+                lormevex.GAME_DATA.exitPopUp = data["K076"];
+                lormevex.GAME_DATA.invitePopupText = data["K077"];
+                lormevex.GAME_DATA.imageNoticeId = data["K080"];
+                lormevex.GAME_DATA.imageNoticeURL = data["K081"];
+                lormevex.GAME_DATA.imageNoticeAlarmDay = data["K082"];
+                lormevex.GAME_DATA.topSlotData = data["K083"];
+                lormevex.GAME_DATA.topSlotPopUp = data["K084"];
+                lormevex.GAME_DATA.seasonGiftEvent = data["K085"];
+                lormevex.GAME_DATA.seasonGiftPopUpText = data["K086"];
+                lormevex.GAME_DATA.chatRoomInviteMsg = data["K087"];
+                lormevex.GAME_DATA.chatRoomInvitePopUp = data["K088"];
+                lormevex.GAME_DATA.chatRoomKakaoPopUp = data["K089"];
+                lormevex.GAME_DATA.chatRoomExitPopUp = data["K090"];
+                lormevex.GAME_DATA.chatRoomResultPopUp = data["K091"];
+                lormevex.GAME_DATA.chatRoomNomalGamePopup = data["K092"];
 
                 // K003 is optional, but when present its signature in K023 must match or options
                 // are left empty.
@@ -590,6 +662,17 @@ public class LormevexServer : MonoBehaviour {
                         string[] dataArr = evtStr.Split(':');
                         // A repeated event code throws in Dictionary.Add.
                         lormevex.GAME_DATA.EventDatas.Add(dataArr[0], dataArr[1]);
+                    }
+                }
+
+                // K066 lists the gifts waiting at login (gold from friends, the game's own gifts) in
+                // the message format of K061. It is read after the friend list so senders are known.
+                lormevex.GAME_DATA.goldGiftMsgList.Clear();
+                if (data["K066"] != string.Empty)
+                {
+                    foreach (string str in data["K066"].Split(','))
+                    {
+                        lormevex.GAME_DATA.goldGiftMsgList.Add(new lormevex.MsgData(str));
                     }
                 }
 
@@ -678,20 +761,31 @@ public class LormevexServer : MonoBehaviour {
     }
     public void sendStart(string[] items)
     {
-        StartCoroutine(_sendStart(items));
+        StartCoroutine(_sendStart("START", items));
     }
 
-    private IEnumerator _sendStart(string[] items)
+    /// <summary>
+    /// Starts a play of the current co-op game (CoopData.lastCoGameData); the reply is that of START.
+    /// </summary>
+    public void sendCoopStart(string[] items)
+    {
+        StartCoroutine(_sendStart("COGAMESTART", items));
+    }
+
+    private IEnumerator _sendStart(string cmd, string[] items)
     {
         // Play results are cleared before the request so a failed START leaves no stale result.
         // FINISH fills them again.
         lormevex.PlayResult.clearData();
-        string cmd = "START";
         lormevexState = LORMEVEX_STATE.START;
         WWWForm form = new WWWForm();
         form.AddField("userid", userID);
         form.AddField("accesstoken", accesstoken);
         form.AddField("cmd", cmd);
+        if (cmd == "COGAMESTART")
+        {
+            form.AddField("K101", lormevex.CoopData.lastCoGameData.gameID);
+        }
         if (items != null)
         {
             // K020 lists the items used, joined by commas. When no items are given the field is
@@ -756,6 +850,8 @@ public class LormevexServer : MonoBehaviour {
                     lormevex.GAME_DATA.lifeTimeRefreshDate = System.DateTime.Now;
                     lormevex.GAME_DATA.usingItems = data["K021"];
                     lormevex.GAME_DATA.money = int.Parse(data["K016"]);
+                    // K027 "1" asks for the play check report with FINISH.
+                    lormevex.GAME_DATA.playcheck = data["K027"];
 
                     // K004 is optional; when it is missing the notice is reset to empty rather
                     // than kept.
@@ -767,7 +863,7 @@ public class LormevexServer : MonoBehaviour {
                     {
                         lormevex.GAME_DATA.GAME_NOTICE = string.Empty;
                     }
-                    severComplete("START");
+                    severComplete(cmd);
                 }
                 else
                 {
@@ -790,19 +886,32 @@ public class LormevexServer : MonoBehaviour {
     }
     public void sendFinish(int score, int getMoney)
     {
-        StartCoroutine(_sendFinish(score, getMoney));
+        StartCoroutine(_sendFinish("FINISH", score, getMoney, string.Empty));
     }
-    private IEnumerator _sendFinish(int score, int getMoney)
+    /// <summary>
+    /// playCheck is the game's play report (GameData.badUser), sent as K027.
+    /// </summary>
+    public void sendFinish(int score, int getMoney, string playCheck)
+    {
+        StartCoroutine(_sendFinish("FINISH", score, getMoney, playCheck));
+    }
+    /// <summary>
+    /// Ends a play of the current co-op game; the reply is that of FINISH with the game's record.
+    /// </summary>
+    public void sendCoopFinish(int score, int getMoney, string playCheck)
+    {
+        StartCoroutine(_sendFinish("COGAMEFINISH", score, getMoney, playCheck));
+    }
+    private IEnumerator _sendFinish(string cmd, int score, int getMoney, string playCheck)
     {
         // The FINISH code covers score, money and the SHA of the key from the last START. FINISH
         // therefore has to follow a START in the same session. For example, score 1200 and money 0
         // hash "*id*_*1200*_*0*_*<SHA(skey)>*".
-        return _sendFinish(score.ToString(), getMoney.ToString(), SecurityData.SHAstring("*" + userID + "*_*" + score.ToString() + "*_*" + getMoney.ToString() + "*_*" + SecurityData.SHAstring(game_skey) + "*"));
+        return _sendFinish(cmd, score.ToString(), getMoney.ToString(), SecurityData.SHAstring("*" + userID + "*_*" + score.ToString() + "*_*" + getMoney.ToString() + "*_*" + SecurityData.SHAstring(game_skey) + "*"), playCheck);
 
     }
-    private IEnumerator _sendFinish(string score, string getMoney, string code)
+    private IEnumerator _sendFinish(string cmd, string score, string getMoney, string code, string playCheck)
     {
-        string cmd = "FINISH";
         lormevexState = LORMEVEX_STATE.FINISH;
         WWWForm form = new WWWForm();
         form.AddField("userid", userID);
@@ -811,6 +920,14 @@ public class LormevexServer : MonoBehaviour {
         form.AddField("K024", score);
         form.AddField("K025", getMoney);
         form.AddField("K023", code);
+        if (playCheck != string.Empty)
+        {
+            form.AddField("K027", playCheck);
+        }
+        if (cmd == "COGAMEFINISH")
+        {
+            form.AddField("K101", lormevex.CoopData.lastCoGameData.gameID);
+        }
         lormevex.GUIDebug.Log(score + "   " + code);
         WWW www = new WWW(gameServerURL, form);
 
@@ -877,6 +994,10 @@ public class LormevexServer : MonoBehaviour {
                 }
                 // An empty K046 leaves the results cleared at START.
                 setPlaterResult(data["K046"]);
+                if (cmd == "COGAMEFINISH")
+                {
+                    setCoGame(data);
+                }
 
                 severComplete(cmd);
             }
@@ -1524,6 +1645,225 @@ public class LormevexServer : MonoBehaviour {
         }
     }
 
+    #region lormevexServer lobby
+    /*
+     * The lobby's other commands. They go one at a time through LormevexServerConnecter with the
+     * same fields as the commands above, and onReply reads each reply.
+     */
+    public void acceptGift(string msgCode)
+    {
+        request("ACCEPTGOLD", "K043", msgCode);
+    }
+
+    public void acceptSystemGift(string msgCode)
+    {
+        request("SYSTEMGIFT", "K043", msgCode);
+    }
+
+    /// <summary>
+    /// Leaves the game: the server removes the player's data and the messenger account is let go.
+    /// </summary>
+    public void unregister()
+    {
+        request("REMOVEDATA");
+    }
+
+    public void sendAgree()
+    {
+        request("AGREE");
+    }
+
+    /// <summary>
+    /// Tells the server that a gold purchase is about to start.
+    /// </summary>
+    public void sendAccount()
+    {
+        request("ACCOUNT");
+    }
+
+    public void exitGame()
+    {
+        request("EXIT");
+    }
+
+    public void sendChatroomRefresh()
+    {
+        request("CHATROOMREFRESH", "K036", lormevex.GAME_DATA.chatroomId);
+    }
+
+    /*
+     * Co-op games. A game's id is "requesterID:friendID:number"; the commands without an id act on
+     * CoopData.lastCoGameData, which each reply with a game record (K101 id, K102 record) replaces.
+     */
+    public void getCoGameList()
+    {
+        request("COGAMELIST");
+    }
+
+    public void createCoGame()
+    {
+        request("COGAMECREATE");
+    }
+
+    /// <summary>
+    /// Asks friend uid to play the current co-op game too.
+    /// </summary>
+    public void reqCoGame(string uid)
+    {
+        request("COGAMEREQUEST", "K101", lormevex.CoopData.lastCoGameData == null ? string.Empty : lormevex.CoopData.lastCoGameData.gameID, "K042", uid);
+    }
+
+    /// <summary>
+    /// The friend takes on the co-op game gameID.
+    /// </summary>
+    public void resCoGame(string gameID)
+    {
+        request("COGAMERESPOND", "K101", gameID);
+    }
+
+    public void retryCoGame()
+    {
+        request("COGAMERETRY", "K101", lormevex.CoopData.lastCoGameData.gameID);
+    }
+
+    /// <summary>
+    /// Closes the current co-op game; when the two scores reach the goal both players get the reward.
+    /// </summary>
+    public void resultCoGame()
+    {
+        request("COGAMERESULT", "K101", lormevex.CoopData.lastCoGameData.gameID);
+    }
+
+    /// <summary>
+    /// The requester hurries the friend of co-op game gameID.
+    /// </summary>
+    public void sendReqMsg(string gameID)
+    {
+        request("COGAMEMSGREQ", "K101", gameID);
+    }
+
+    /// <summary>
+    /// fields are name, value, name, value, ... after the usual userid, accesstoken and cmd.
+    /// </summary>
+    private void request(string cmd, params string[] fields)
+    {
+        WWWForm form = new WWWForm();
+        form.AddField("userid", userID);
+        form.AddField("accesstoken", accesstoken);
+        form.AddField("cmd", cmd);
+        for (int i = 0; i < fields.Length; i += 2)
+        {
+            form.AddField(fields[i], fields[i + 1]);
+        }
+
+        LormevexServerConnecter connecter = GetComponent<LormevexServerConnecter>();
+        if (connecter == null)
+        {
+            connecter = gameObject.AddComponent<LormevexServerConnecter>();
+            connecter.onServerReqError = ServerError;
+        }
+        connecter.request(cmd, gameServerURL, form, onReply);
+    }
+
+    private void onReply(string cmd, Dictionary<string, string> data)
+    {
+        if (data == null)
+        {
+            ServerError(cmd, 10000);
+            return;
+        }
+        if (data.ContainsKey("ERRCODE"))
+        {
+            if (data.ContainsKey("ERRMSG"))
+            {
+                ServerError(cmd, int.Parse(data["ERRCODE"]), data["ERRMSG"]);
+            }
+            else
+            {
+                ServerError(cmd, int.Parse(data["ERRCODE"]));
+            }
+            return;
+        }
+
+        switch (cmd)
+        {
+            case "GIFTGOLDTO":
+            case "ACCEPTGOLD":
+                lormevex.GAME_DATA.gold = int.Parse(data["K017"]);
+                break;
+            case "SYSTEMGIFT":
+                lormevex.GAME_DATA.life = int.Parse(data["K012"]);
+                lormevex.GAME_DATA.lifeTime = int.Parse(data["K013"]);
+                lormevex.GAME_DATA.lifeTimeRefreshDate = System.DateTime.Now;
+                lormevex.GAME_DATA.money = int.Parse(data["K016"]);
+                lormevex.GAME_DATA.gold = int.Parse(data["K017"]);
+                break;
+            case "REMOVEDATA":
+                PandoraManager.instance.kakaoUnregister();
+                break;
+            case "AGREE":
+                lormevex.GAME_DATA.isAgreed = data["K073"] == "Y";
+                break;
+            case "CHATROOMREFRESH":
+                updateFriendList(data["K050"]);
+                break;
+            case "COGAMELIST":
+                // K103 is the free co-op games left, K104 the friends already asked and K105 the
+                // open games as "gameID@record" separated by '|'.
+                lormevex.CoopData.leftCount = int.Parse(data["K103"]);
+                setReqIDs(data["K104"]);
+                lormevex.CoopData.coGameDataList.Clear();
+                if (data["K105"] != string.Empty)
+                {
+                    foreach (string str in data["K105"].Split('|'))
+                    {
+                        string[] game = str.Split('@');
+                        lormevex.CoGameData cg = new lormevex.CoGameData(game[0]);
+                        cg.setData(game[1]);
+                        lormevex.CoopData.coGameDataList.Add(cg.gameID, cg);
+                    }
+                }
+                break;
+            case "COGAMECREATE":
+                setCoGame(data);
+                lormevex.CoopData.leftCount = int.Parse(data["K103"]);
+                lormevex.GAME_DATA.money = int.Parse(data["K016"]);
+                lormevex.GAME_DATA.gold = int.Parse(data["K017"]);
+                break;
+            case "COGAMEREQUEST":
+                setCoGame(data);
+                setReqIDs(data["K104"]);
+                break;
+            case "COGAMERESULT":
+                setCoGame(data);
+                lormevex.GAME_DATA.money = int.Parse(data["K016"]);
+                break;
+            case "COGAMERESPOND":
+            case "COGAMERETRY":
+            case "COGAMEMSGREQ":
+                setCoGame(data);
+                break;
+        }
+        severComplete(cmd);
+    }
+
+    private void setCoGame(Dictionary<string, string> data)
+    {
+        lormevex.CoGameData cg = new lormevex.CoGameData(data["K101"]);
+        cg.setData(data["K102"]);
+        lormevex.CoopData.lastCoGameData = cg;
+    }
+
+    private void setReqIDs(string ids)
+    {
+        lormevex.CoopData.reqIDs.Clear();
+        if (ids != string.Empty)
+        {
+            lormevex.CoopData.reqIDs.AddRange(ids.Split(','));
+        }
+    }
+    #endregion
+
     #region lormevexServer util
     
     private void itemPriceParse(string data)
@@ -1587,6 +1927,12 @@ public class LormevexServer : MonoBehaviour {
                     case "ICON":
                         item.icon = data2[1];
                         break;
+                    case "DC":
+                        item.dc = data2[1];
+                        break;
+                    case "U":
+                        item.use = int.Parse(data2[1]);
+                        break;
                 }
             }
             lormevex.Shop.itemPriceList.Add(item);
@@ -1621,6 +1967,9 @@ public class LormevexServer : MonoBehaviour {
                     case "ICON":
                         item.icon = data2[1];
                         break;
+                    case "DC":
+                        item.dc = data2[1];
+                        break;
                 }
             }
             lormevex.Shop.lifePriceList.Add(item);
@@ -1649,6 +1998,9 @@ public class LormevexServer : MonoBehaviour {
                         break;
                     case "ICON":
                         item.icon = data2[1];
+                        break;
+                    case "DC":
+                        item.dc = data2[1];
                         break;
                 }
             }
@@ -1681,6 +2033,9 @@ public class LormevexServer : MonoBehaviour {
                         break;
                     case "ICON":
                         item.icon = data2[1];
+                        break;
+                    case "DC":
+                        item.dc = data2[1];
                         break;
                 }
             }
@@ -1912,6 +2267,8 @@ public class LormevexServer : MonoBehaviour {
             user.userID = dataDic["ID"];
             user.highScore = int.Parse(dataDic["HS"]);
             user.recentScore = int.Parse(dataDic["RS"]);
+            // LW, last week's score, is optional.
+            if (dataDic.ContainsKey("LW")) user.lastWeekScore = int.Parse(dataDic["LW"]);
 
             // NM is a remaining value; the local time is stored so elapsed time can be measured
             // from it.
