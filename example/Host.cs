@@ -79,7 +79,7 @@ public class Host
 		return !EngineHost.quitRequested;
 	}
 
-	/// <summary>The objects that are active with all their parents, with label texts, sprite colours and buttons.</summary>
+	/// <summary>The objects that are active with all their parents, with label texts, sprite colours and frames, and buttons.</summary>
 	public static string Show()
 	{
 		StringBuilder sb = new StringBuilder("[show] t=" + Time.time.ToString("F2", CultureInfo.InvariantCulture) + "\n");
@@ -92,13 +92,16 @@ public class Host
 	{
 		if (!go.active) return;
 		StringBuilder what = new StringBuilder();
+		Renderer renderer = go.GetComponent<Renderer>();
+		bool drawn = renderer == null || renderer.enabled;
 		foreach (Component c in go.GetComponentsInChildren<Component>(true))
 		{
 			if (c.gameObject != go) continue;
 			string text = Member(c, "text") as string;
 			if (!string.IsNullOrEmpty(text)) what.Append(" \"" + text.Replace("\n", "\\n") + "\"");
 			object color = c.GetType().Name.StartsWith("tk2d") ? Member(c, "color") : null;
-			if (color is Color) what.Append(" alpha=" + ((Color)color).a.ToString("F2", CultureInfo.InvariantCulture));
+			if (color is Color) what.Append(drawn ? " alpha=" + ((Color)color).a.ToString("F2", CultureInfo.InvariantCulture) : " (not drawn)");
+			if (c is tk2dAnimatedSprite && drawn) what.Append(" frame=" + ((tk2dAnimatedSprite)c).GetCurrentFrame());
 			if (c.GetType().GetMethod("OnClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null) what.Append(" [button]");
 		}
 		sb.Append(new string(' ', depth * 2)).Append(go.name).Append(what).Append('\n');

@@ -44,17 +44,15 @@ public static class SceneStandIn
 	static Component Instance(Type t, Transform parent, string objectName)
 	{
 		Component c;
-		if (shared.TryGetValue(t, out c)) return c;
-		c = New(t, parent, objectName);
-		shared[t] = c;
-		return c;
+		return shared.TryGetValue(t, out c) ? c : New(t, parent, objectName, true);
 	}
 
-	static Component New(Type t, Transform parent, string objectName)
+	static Component New(Type t, Transform parent, string objectName, bool share = false)
 	{
 		GameObject go = new GameObject(objectName);
 		go.transform.parent = parent;
 		Component c = t == typeof(Transform) ? go.transform : go.GetComponent(t) ?? go.AddComponent(t);
+		if (share) shared[t] = c;
 		foreach (Type extra in SceneTable.ComponentsOn(PathOf(go.transform))) if (go.GetComponent(extra) == null) go.AddComponent(extra);
 		foreach (Component each in go.GetComponentsInChildren<Component>(true)) if (!SceneTable.IsPlugin(each.GetType())) Fill(each);
 		return c;

@@ -1,6 +1,6 @@
 // The one short table of what the scenes held that the code cannot work without (the scene stand-in
 // fills the rest with blank objects): each scene's roots, components that sit on referenced objects,
-// prefabs, array lengths where the code loops over Length, and inspector values.
+// prefabs, array lengths where the code loops over Length or indexes constants, and inspector values.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -10,30 +10,64 @@ public static class SceneTable
 	static readonly Dictionary<string, Type[]> roots = new Dictionary<string, Type[]>
 	{
 		{ "Logo", new[] { typeof(Logo) } },
+		{ "Game", new[] { typeof(SoundManager), typeof(PandoraManager), typeof(LormevexServer), typeof(LobbyMain) } }, // in the order they wake
 	};
 
-	/// <summary>Components on an object the scene names (a field's blank object carries the field's name).</summary>
+	/// <summary>Components on an object, by the end of its path (a field's blank object carries the field's name); the longest match counts.</summary>
 	static readonly Dictionary<string, Type[]> components = new Dictionary<string, Type[]>
 	{
+		{ "LormevexServer", new[] { typeof(LormevexServerConnecter) } },
+		{ "kakaoLogInBtn", new[] { typeof(LogInBtn) } },
+		{ "GameMain/block", new[] { typeof(BlockMain), typeof(BoxCollider) } },
+		{ "WithFriendResult/confetti", new[] { typeof(ConfettiMain) } },
+		{ "ResultMain/bestScore", new[] { typeof(tk2dSprite) } },
+		{ "rowPrefab", new[] { typeof(FriendRankingGrid) } },
+		{ "ChoiceCoOpFriend/rankingUIGrid/rowPrefab", new[] { typeof(ChoiceFriendGrid) } },
+		{ "GiftShop/uiGrid/rowPrefab", new[] { typeof(GiftGrid) } },
+		{ "InviteFriend/uiGrid/rowPrefab", new[] { typeof(FriendGrid) } },
+		{ "WithFriend/resultUIGrid/rowPrefab", new[] { typeof(ResultGrid) } },
 	};
 
 	/// <summary>Fields that point at a prefab asset rather than at an object of the scene.</summary>
 	static readonly HashSet<string> prefabs = new HashSet<string>
 	{
+		"rowPrefab", "friendRankingGrid", "choiceFriendGrid", "giftGrid", "friendGrid", "resultdGrid", "messageGrid",
+		"block", "blockEffect", "confetti", "numberSet",
 	};
 
 	/// <summary>Array lengths, by "Class.field"; an array not named here gets DefaultLength blank elements.</summary>
 	static readonly Dictionary<string, int> lengths = new Dictionary<string, int>
 	{
+		{ "LobbyMain.uiSound", 7 }, { "LobbyMain.connectionString", 2 },
+		{ "GameMain.blockComboSound", 25 }, { "GameMain.voiceSound", 14 }, { "GameMain.timerSound", 10 },
+		{ "ErrorPopUp.commandString", Enum.GetValues(typeof(CONFIRM_TYPE)).Length }, { "ErrorPopUp.chattingPlusMsg", 2 },
+		{ "HeartSlot.hearts", 6 }, { "HotSale.hot", 5 }, { "HotSale.sale", 5 }, { "RePurchaseSale.sale", 3 },
+		{ "CookieShop.cookieNum", 5 }, { "CookieShop.price", 5 }, { "CookieShop.saleRatio", 4 }, { "CookieShop.buyBtn", 5 },
+		{ "GoldShop.goldNum", 5 }, { "GoldShop.price", 5 }, { "GoldShop.saleRatio", 4 }, { "GoldShop.buyBtn", 5 },
+		{ "HeartShop.heartNum", 5 }, { "HeartShop.price", 5 }, { "HeartShop.saleRatio", 4 }, { "HeartShop.buyBtn", 5 },
+		{ "ItemShopMain.itemBtn", 6 }, { "ItemShopMain.disabledItemBtn", 6 }, { "ItemShopMain.itemPrice", 6 },
+		{ "ItemShopMain.itemLevel", 6 }, { "ItemShopMain.iconCandy", 6 }, { "ItemShopMain.rePurchaseSale", 6 },
+		{ "ItemShopMain.itemCookiePrice", 7 }, { "ItemShopMain.itemHelp", 6 }, { "ItemShopMain.selectedItem", 4 },
+		{ "ItemShopSelectedItem.itemIcon", 6 }, { "BlockMain.bonus", 10 },
+		{ "Setting.infoText", 4 }, { "Setting.infoTitle", 4 }, { "Message.receiveString", 6 }, { "ResultGrid.missionString", 4 },
+		{ "ResultGrid.dateString", 2 }, { "ChoiceFriendGrid.dateString", 2 }, { "FriendRankingGrid.dateString", 2 },
+		{ "RankingUIMain.dateString", 2 }, { "RankingUIChatMain.dateString", 2 },
+		{ "RankingUIMain.addFriendString", 1 }, { "RankingUIChatMain.addFriendString", 1 }, { "ChoiceCoOpFriend.addFriendString", 1 },
+		{ "ChoiceFriendGrid.rank", 3 }, { "FriendRankingGrid.rank", 3 },
 	};
 	const int DefaultLength = 0;
 
+	/// <summary>The game server stand-in the Game scene's LormevexServer points at: a fresh one each time the scene loads.</summary>
+	public static GameServerStub server;
+
 	public static bool Has(string scene) { return roots.ContainsKey(scene); }
 	public static Type[] Roots(string scene) { return roots[scene]; }
-	public static IEnumerable<Type> ComponentsOn(string objectName)
+	public static IEnumerable<Type> ComponentsOn(string path)
 	{
-		Type[] types;
-		return components.TryGetValue(objectName, out types) ? types : new Type[0];
+		string best = null;
+		foreach (string key in components.Keys)
+			if ((path == key || path.EndsWith("/" + key)) && (best == null || key.Length > best.Length)) best = key;
+		return best == null ? new Type[0] : components[best];
 	}
 	public static bool IsPrefab(string fieldName) { return prefabs.Contains(fieldName); }
 	public static int Length(string className, string fieldName)
@@ -51,8 +85,28 @@ public static class SceneTable
 	/// <summary>Inspector values; true where the scene set the field.</summary>
 	public static bool Inspector(Component owner, string field, ref object value)
 	{
-		return false;
+		if (owner is LormevexServer && field == "_currentServerInfo")
+		{
+			if (server != null) server.Stop();
+			server = new GameServerStub();
+			value = new ServerInfo(LormevexServer.SERVER.ALPHA) { URL = server.Start() };
+		}
+		else if (owner is PandoraManager && field == "_targetStore") value = Store.GooglePlay;
+		else if (owner is PandoraManager && field == "storeinfoList")
+		{
+			StoreInfo google = Array.Find((StoreInfo[])value, s => s.targetStore == Store.GooglePlay);
+			google.appID = "puzzle.client";
+			for (int i = 0; i < 5; i++) google._itemID.Add(new IPAItemInfo { name = "gold_" + i, id = "gold_" + i });
+		}
+		else if (owner is NumberSet && field == "length") value = 2;
+		else if ((owner is LobbyMain || owner is GameMain) && field == "resultBoard") value = SceneStandIn.Get<ResultMain>().gameObject;
+		else return false;
+		return true;
 	}
 
-	public static void AfterLoad(string scene) { }
+	/// <summary>Objects the scene kept inactive until the code shows them.</summary>
+	public static void AfterLoad(string scene)
+	{
+		if (scene == "Game") SceneStandIn.Get<EventPopUp>().gameObject.SetActiveRecursively(false);
+	}
 }

@@ -406,7 +406,7 @@ public class GameServerStub
 				g = new CoGame();
 				g.no = ++serial;
 				g.req = u.id;
-				g.goal = Math.Max(10000, u.highScore * 3 / 2 / 1000 * 1000);
+				g.goal = Math.Max(10000, u.highScore / 1000 * 1000); // the two players together reach the best score
 				g.reward = COOP_REWARD;
 				g.expires = now.AddSeconds(COOP_SECONDS);
 				coGames.Add(g);
