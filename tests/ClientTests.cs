@@ -7,13 +7,14 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-public class LoginChainTests : IDisposable
+/// <summary>PandoraManager and LormevexServer on objects in the engine stand-in, with the server stand-in running.</summary>
+public class ClientFixture : IDisposable
 {
-	readonly GameServerStub gameServer = new GameServerStub();
-	readonly LormevexServer client;
-	readonly List<string> log = new List<string>();
+	protected readonly GameServerStub gameServer = new GameServerStub();
+	protected readonly LormevexServer client;
+	protected readonly List<string> log = new List<string>();
 
-	public LoginChainTests()
+	public ClientFixture()
 	{
 		EngineHost.Reset();
 		AndroidActivityStub.Reset();
@@ -28,23 +29,31 @@ public class LoginChainTests : IDisposable
 	public void Dispose() { gameServer.Stop(); }
 
 	/// <summary>Runs frames (each a little real time, so loopback replies come in) until the log holds <paramref name="entry"/>.</summary>
-	void RunUntil(string entry)
+	protected void RunUntil(string entry)
 	{
 		for (int i = 0; i < 2000 && !log.Contains(entry); i++) { EngineHost.Frame(); Thread.Sleep(8); }
 		Assert.Contains(entry, log);
 	}
 
+	protected GameServerStub.User Login()
+	{
+		client.kakaoLogin();
+		RunUntil("INIT");
+		return gameServer.users["10000000000000000"];
+	}
+}
+
+public class LoginChainTests : ClientFixture
+{
 	[Fact]
 	public void AutoLoginFailsCheckThenLoginLoadsPlayerAndFriendsAndAGameChangesHeartsAndScore()
 	{
 		client.AutoLogin();
 		RunUntil("kakao_loginCekck error 0 level 0");
-		client.kakaoLogin();
-		RunUntil("INIT");
+		GameServerStub.User me = Login();
 		Assert.Equal(new[] { "kakao_loginCekck error 0 level 0", "kakao_login", "AUTH", "INIT" }, log.ToArray());
 		Assert.Equal("Player", lormevex.GAME_DATA.localUser.nickname);
 		Assert.Equal(16, lormevex.GAME_DATA.appFriendDic.Count);
-		GameServerStub.User me = gameServer.users["10000000000000000"];
 		Assert.Equal(me.life, lormevex.GAME_DATA.life);
 		Assert.Equal(me.money, lormevex.GAME_DATA.money);
 		Assert.Equal(me.gold, lormevex.GAME_DATA.gold);
@@ -108,5 +117,64 @@ public class LoginChainTests : IDisposable
 		Assert.Equal("42", i.ToString());
 		Assert.Equal(1.5f, (float)f);
 		Assert.DoesNotContain((byte)'4', i._value);
+	}
+}
+
+/// <summary>The lobby's commands that the old client lacked: each reply must reach GAME_DATA or CoopData.</summary>
+public class ServerCommandTests : ClientFixture
+{
+	const string Friend = "10000000000000001";
+
+	[Fact]
+	public void GoldGiftsMoveGoldBetweenPlayers()
+	{
+		Login();
+		int gold = lormevex.GAME_DATA.gold;
+		lormevex.MsgData gift = lormevex.GAME_DATA.goldGiftMsgList[0];
+		client.acceptGift(gift.orgMsg);
+		RunUntil("ACCEPTGOLD");
+		Assert.Equal(gold + 50, lormevex.GAME_DATA.gold);
+		client.sendGift(Friend, 50);
+		RunUntil("GIFTGOLDTO");
+		Assert.Equal(gold, lormevex.GAME_DATA.gold);
+		Assert.Contains(gameServer.users[Friend].msgs, m => m.code.StartsWith("GOLD50:"));
+	}
+
+	[Fact]
+	public void CoGameIsCreatedAskedForAndListed()
+	{
+		Login();
+		client.createCoGame();
+		RunUntil("COGAMECREATE");
+		client.reqCoGame(Friend);
+		RunUntil("COGAMEREQUEST");
+		string id = lormevex.CoopData.lastCoGameData.gameID;
+		client.getCoGameList();
+		RunUntil("COGAMELIST");
+		Assert.True(lormevex.CoopData.coGameDataList.ContainsKey(id));
+		Assert.Contains(Friend, lormevex.CoopData.reqIDs);
+	}
+
+	[Fact]
+	public void AgreeingSetsTheFlagAndWithdrawalRemovesThePlayer()
+	{
+		GameServerStub.User me = Login();
+		lormevex.GAME_DATA.isAgreed = false;
+		client.sendAgree();
+		RunUntil("AGREE");
+		Assert.True(lormevex.GAME_DATA.isAgreed);
+		client.unregister();
+		RunUntil("REMOVEDATA");
+		Assert.False(gameServer.users.ContainsKey(me.id));
+	}
+
+	[Fact]
+	public void ChatRoomRefreshReloadsTheFriendRanking()
+	{
+		Login();
+		lormevex.GAME_DATA.appFriendDic.Clear();
+		client.sendChatroomRefresh();
+		RunUntil("CHATROOMREFRESH");
+		Assert.Equal(16, lormevex.GAME_DATA.appFriendDic.Count);
 	}
 }
