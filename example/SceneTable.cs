@@ -108,5 +108,22 @@ public static class SceneTable
 	public static void AfterLoad(string scene)
 	{
 		if (scene == "Game") SceneStandIn.Get<EventPopUp>().gameObject.SetActiveRecursively(false);
+		if (scene == "Game") GameObjects(SceneStandIn.Get<ItemShopMain>(), SceneStandIn.Get<GameMain>());
+	}
+
+	/// <summary>The item shop's buttons and icons, named from their item number as the shop reads it; the board's
+	/// camera (a screen point is the same world point) and the block's box (the sprite hangs from its top left).</summary>
+	static void GameObjects(ItemShopMain shop, GameMain game)
+	{
+		for (int i = 0; i < 6; i++)
+		{
+			shop.itemBtn[i].name = i + "_itemBtn";
+			shop.disabledItemBtn[i].name = (i + 12) + "_disabledItemBtn";
+			foreach (ItemShopSelectedItem slot in shop.selectedItem) slot.itemIcon[i].name = i + "_itemIcon";
+		}
+		game.mainCamera.transform.position = new Vector3(320, 480, -100);
+		BoxCollider box = game.block.GetComponent<BoxCollider>();
+		box.center = new Vector3(45, -45, 0);
+		box.size = new Vector3(90, 90, 1);
 	}
 }

@@ -4,9 +4,6 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-// The engine, the game's statics and the activity stand-in are one per process: tests take turns.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 public class GameSceneTests
 {
 	/// <summary>Runs frames until the condition holds, pausing now and then so loopback replies arrive well inside the game's timeouts.</summary>

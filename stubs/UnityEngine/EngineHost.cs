@@ -154,7 +154,11 @@ namespace UnityEngine
 			while (co.stack.Count > 0 && !co.done)
 			{
 				IEnumerator top = co.stack.Peek();
-				if (!top.MoveNext()) { co.stack.Pop(); continue; }
+				bool more;
+				// As in the engine, a script's exception is logged and ends only that coroutine.
+				try { more = top.MoveNext(); }
+				catch (Exception e) { Debug.LogError(e); break; }
+				if (!more) { co.stack.Pop(); continue; }
 				object y = top.Current;
 				if (y is IEnumerator) { co.stack.Push((IEnumerator)y); continue; }
 				co.waitFor = y is WaitForSeconds ? (object)(Time.time + ((WaitForSeconds)y).seconds) : y;
@@ -178,7 +182,7 @@ namespace UnityEngine
 			return found;
 		}
 
-		/// <summary>Calls a method by name (public or private, none or one argument); false when there is none.</summary>
+		/// <summary>Calls a method by name (public or private, none or one argument); false when there is none. A script's exception is logged, as the engine does.</summary>
 		internal static bool Call(Component target, string name, object value = null)
 		{
 			MethodInfo m = value == null ? FindMethod(target.GetType(), name, 0) : null;
@@ -192,12 +196,11 @@ namespace UnityEngine
 			}
 			object result;
 			try { result = m.Invoke(target, args); }
-			catch (TargetInvocationException e) { ExceptionDispatch(e.InnerException); return true; }
+			catch (TargetInvocationException e) { Debug.LogError(e.InnerException); return true; }
 			if (result is IEnumerator && target is MonoBehaviour) ((MonoBehaviour)target).StartCoroutine((IEnumerator)result);
 			return true;
 		}
 
-		static void ExceptionDispatch(Exception e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e).Throw(); }
 	}
 
 	/// <summary>Instantiate: a deep copy of an object and its children whose references inside the copy point at the copy.</summary>
