@@ -90,7 +90,8 @@ public class Host
 
 	static void ShowTree(GameObject go, int depth, StringBuilder sb)
 	{
-		if (!go.active) return;
+		// Unity 3.x: an object's own flag decides; the active children of an inactive object are still there.
+		if (!go.active) { foreach (Transform child in go.transform) ShowTree(child.gameObject, depth, sb); return; }
 		StringBuilder what = new StringBuilder();
 		Renderer renderer = go.GetComponent<Renderer>();
 		bool drawn = renderer == null || renderer.enabled;
@@ -103,6 +104,13 @@ public class Host
 			if (color is Color) what.Append(drawn ? " alpha=" + ((Color)color).a.ToString("F2", CultureInfo.InvariantCulture) : " (not drawn)");
 			if (c is tk2dAnimatedSprite && drawn) what.Append(" frame=" + ((tk2dAnimatedSprite)c).GetCurrentFrame());
 			if (c.GetType().GetMethod("OnClick", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null) what.Append(" [button]");
+			if (c is UICheckbox) what.Append(((UICheckbox)c).isChecked ? " [checked]" : " [unchecked]");
+			UITexture picture = c as UITexture;
+			if (picture != null && picture.enabled && picture.material != null && picture.material.mainTexture != null)
+				what.Append(" (picture " + picture.material.mainTexture.width + "x" + picture.material.mainTexture.height + ")");
+			Rect view = c is Camera ? ((Camera)c).rect : new Rect(0, 0, 1, 1);
+			if (view != new Rect(0, 0, 1, 1)) what.Append(string.Format(CultureInfo.InvariantCulture, " (view {0:F2},{1:F2} {2:F2}x{3:F2})", view.x, view.y, view.width, view.height));
+			if (c is AudioSource && ((AudioSource)c).isPlaying) what.Append(" (playing, volume " + ((AudioSource)c).volume.ToString(CultureInfo.InvariantCulture) + ")");
 		}
 		sb.Append(new string(' ', depth * 2)).Append(go.name).Append(what).Append('\n');
 		foreach (Transform child in go.transform) ShowTree(child.gameObject, depth + 1, sb);
@@ -123,6 +131,10 @@ public static class Program
 	{
 		Console.OutputEncoding = Encoding.UTF8;
 		Host host = new Host(Console.Out) { realTime = true };
+		// The device the game runs on (RuntimePlatform name), a setting of the host: Android unless PLATFORM says otherwise.
+		if (Environment.GetEnvironmentVariable("PLATFORM") != null) Application.platform = Enum.Parse<RuntimePlatform>(Environment.GetEnvironmentVariable("PLATFORM"));
+		// The link the messenger launched the game with, a setting of the host: none unless EXECUTE_URL gives one.
+		if (Environment.GetEnvironmentVariable("EXECUTE_URL") != null) AndroidActivityStub.executeURL = Environment.GetEnvironmentVariable("EXECUTE_URL");
 		PlayerPrefs.Load(Path.Combine(AppContext.BaseDirectory, "playerprefs.txt"));
 		BlockingCollection<string> lines = new BlockingCollection<string>();
 		new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();

@@ -10,13 +10,15 @@ public static class SceneTable
 	static readonly Dictionary<string, Type[]> roots = new Dictionary<string, Type[]>
 	{
 		{ "Logo", new[] { typeof(Logo) } },
-		{ "Game", new[] { typeof(SoundManager), typeof(PandoraManager), typeof(LormevexServer), typeof(LobbyMain) } }, // in the order they wake
+		{ "Game", new[] { typeof(SoundManager), typeof(PandoraManager), typeof(LormevexServer), typeof(LobbyMain), // in the order they wake
+			typeof(UpdateColor), typeof(UpdateLightColor), typeof(UpdateWhiteStarColor), typeof(HUDFPS), typeof(FPS), typeof(UIViewport), typeof(ColorMapEditor) } },
 	};
 
 	/// <summary>Components on an object, by the end of its path (a field's blank object carries the field's name); the longest match counts.</summary>
 	static readonly Dictionary<string, Type[]> components = new Dictionary<string, Type[]>
 	{
 		{ "LormevexServer", new[] { typeof(LormevexServerConnecter) } },
+		{ "FPS", new[] { typeof(GUIText) } }, { "HUDFPS", new[] { typeof(GUIText) } },
 		{ "kakaoLogInBtn", new[] { typeof(LogInBtn) } },
 		{ "GameMain/block", new[] { typeof(BlockMain), typeof(BoxCollider) } },
 		{ "WithFriendResult/confetti", new[] { typeof(ConfettiMain) } },
@@ -100,6 +102,7 @@ public static class SceneTable
 		}
 		else if (owner is NumberSet && field == "length") value = 2;
 		else if ((owner is LobbyMain || owner is GameMain) && field == "resultBoard") value = SceneStandIn.Get<ResultMain>().gameObject;
+		else if (owner is BlockMain && field == "myTransform") value = owner.transform;
 		else return false;
 		return true;
 	}
@@ -109,12 +112,32 @@ public static class SceneTable
 	{
 		if (scene == "Game") SceneStandIn.Get<EventPopUp>().gameObject.SetActiveRecursively(false);
 		if (scene == "Game") GameObjects(SceneStandIn.Get<ItemShopMain>(), SceneStandIn.Get<GameMain>());
+		// The sounds sat on the SoundManager object, which finds them by name when it wakes.
+		if (scene == "Game") foreach (Component screen in new Component[] { SceneStandIn.Get<LobbyMain>(), SceneStandIn.Get<GameMain>() })
+			foreach (AudioSource sound in screen.GetComponentsInChildren<AudioSource>(true)) sound.transform.parent = SceneStandIn.Get<SoundManager>().transform;
+		// The image notice's pictures (its background and the notice) sat in its scrolling panel.
+		if (scene == "Game") for (int i = 0; i < 2; i++) new GameObject("image_" + i).AddComponent<EventImageDownLoader>().transform.parent = SceneStandIn.Get<InGameNotice>().panel.transform;
+		if (scene == "Game") Viewport(SceneStandIn.Get<UIViewport>(), SceneStandIn.Get<GameMain>());
+		// The bottom menu's buttons and badges sat in the bottom menu, which the title and the game hide.
+		if (scene == "Game") foreach (GameObject go in BottomMenu(SceneStandIn.Get<LobbyMain>())) go.transform.parent = SceneStandIn.Get<LobbyMain>().bottomMenu.transform;
+	}
+
+	static GameObject[] BottomMenu(LobbyMain l)
+	{
+		return new[] { l.withFriendBtn, l.giftBtn, l.eventBtn, l.nomalGameBtn, l.inviteFriendMenuBtn, l.settingMenuBtn, l.messageMenuBtn,
+			l.messageDot, l.countResult, l.messageCount.gameObject, l.withPlayDotCount.gameObject };
 	}
 
 	/// <summary>The item shop's buttons and icons, named from their item number as the shop reads it; the board's
-	/// camera (a screen point is the same world point) and the block's box (the sprite hangs from its top left).</summary>
+	/// camera (a screen point is the same world point) and the block's box (the sprite hangs from its top left);
+	/// the objects the lobby and the board both point at; the pause menu, kept inactive until the game pauses.</summary>
 	static void GameObjects(ItemShopMain shop, GameMain game)
 	{
+		game.pause.gameObject.SetActiveRecursively(false);
+		LobbyMain lobby = SceneStandIn.Get<LobbyMain>();
+		Same(ref lobby.gameUI, game.gameUI);
+		Same(ref lobby.blockBoard, game.blockBoard);
+		Same(ref game.bottomMenu, lobby.bottomMenu);
 		for (int i = 0; i < 6; i++)
 		{
 			shop.itemBtn[i].name = i + "_itemBtn";
@@ -126,4 +149,17 @@ public static class SceneTable
 		box.center = new Vector3(45, -45, 0);
 		box.size = new Vector3(90, 90, 1);
 	}
+
+	/// <summary>The viewport camera (an NGUI script, so not filled) shows the area between its two corners as the board's camera sees it.</summary>
+	static void Viewport(UIViewport viewport, GameMain game)
+	{
+		viewport.sourceCamera = game.mainCamera;
+		viewport.topLeft = new GameObject("topLeft").transform;
+		viewport.bottomRight = new GameObject("bottomRight").transform;
+		viewport.topLeft.parent = viewport.bottomRight.parent = viewport.transform;
+		viewport.topLeft.position = new Vector3(40, 820, 0);
+		viewport.bottomRight.position = new Vector3(600, 180, 0);
+	}
+
+	static void Same(ref GameObject field, GameObject go) { UnityEngine.Object.DestroyImmediate(field); field = go; }
 }

@@ -353,7 +353,7 @@ public class ErrorPopUp : MonoBehaviour {
 							PandoraManager.instance.kakaoSendRoomMessage(lormevex.GAME_DATA.chatroomId, kakaoMsg, string.Empty);
 							lobbyMain.CheckInitPopUp();
 							
-							break;
+							return;
 							
 				case CONFIRM_TYPE.RETURN_TO_KAKAO :
 							if(Application.platform == RuntimePlatform.Android)
@@ -490,10 +490,10 @@ public class ErrorPopUp : MonoBehaviour {
 							// once.
 							if(lormevex.GAME_DATA.noticeMsg != string.Empty)
 							{
-								errorText.text = lormevex.GAME_DATA.noticeMsg;
+								SetConfirm();
+								CheckLinkMsg(lormevex.GAME_DATA.noticeMsg);
 								currentConfirmType = CONFIRM_TYPE.SERVER_NOTICE;
 								lormevex.GAME_DATA.noticeMsg = string.Empty;
-								SetConfirm();
 								return;
 							}
 							break;

@@ -33,6 +33,9 @@ public class InGameNotice : MonoBehaviour
 											"http://cdn.example/candy/image/notice/ign1.png";
 		}
 		imgUrl = lormevex.GAME_DATA.imageNoticeURL.Split(new char[]{'|'});
+		// Each picture loads into the panel's image of the same place.
+		EventImageDownLoader[] images = panel.GetComponentsInChildren<EventImageDownLoader>(true);
+		for (int i = 0; i < imgUrl.Length && i < images.Length; i++) { images[i].url = imgUrl[i]; images[i].startDownload(); }
 		alarmDay.text = lormevex.GAME_DATA.imageNoticeAlarmDay;
 	}
 	

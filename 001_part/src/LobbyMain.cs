@@ -442,7 +442,7 @@ public class LobbyMain : MonoBehaviour {
 	/// <summary>
 	/// Parks every optional button, then lays out only the ones that apply from left to right at
 	/// 100-unit steps starting at x = 70. Example: in chat-room play with an event, normal-game is
-	/// at 70, gift at 170, event at 270.
+	/// at 70, with-friend at 170, gift at 270, event at 370.
 	/// </summary>
 	private void CheckBottomMenuBtn() {
 		
@@ -476,6 +476,7 @@ public class LobbyMain : MonoBehaviour {
 			inviteFriendMenuBtn.SetActiveRecursively(true);
 		}
 		
+		btnList.Add(withFriendBtn);
 		btnList.Add(giftBtn);
 		
 		if( lormevex.GAME_DATA.getEventMode() != 0 ) {
@@ -1687,7 +1688,7 @@ public class LobbyMain : MonoBehaviour {
 		case "INVITEFRIEND" :
 			
 			errorPopUp.Hide();
-			errorPopUp.Waiting(1.5f,true);
+			errorPopUp.UpdateConfirm(CONFIRM_TYPE.EVENT_INVITE);
 			
 			break;
 			

@@ -20,8 +20,9 @@ public class UnityPlayer
 public class AndroidActivityStub
 {
     /// <summary>
-    /// The link the messenger opened the game with, answered to getExecuteURL; empty when the game
-    /// was started on its own. A chat-room launch is e.g. "kakao://exec?chatRoomId=123&clientToken=abc&title=Room".
+    /// The link the messenger opened the game with, answered once to getExecuteURL (a launch is handed
+    /// over once; later asks get empty until the next launch); empty when the game was started on its
+    /// own. A chat-room launch is e.g. "kakao://exec?chatRoomId=123&clientToken=abc&title=Room".
     /// </summary>
     public static string executeURL = string.Empty;
 
@@ -109,6 +110,7 @@ public class AndroidActivityStub
     public void getExecuteURL()
     {
         string url = executeURL;
+        executeURL = string.Empty;
         EngineHost.Later(() => Send("kakaoComplete", "EXECURL^" + url));
     }
 

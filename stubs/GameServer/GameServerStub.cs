@@ -64,12 +64,14 @@ public class GameServerStub
 	readonly Random random = new Random();
 
 	/// <summary>
-	/// Loads the seed (by default stubs/GameServer/users.txt under the program's folder) and listens on
+	/// Loads the seed (by default stubs/GameServer/users.txt under the program's folder, then the lines of the file that
+	/// the environment variable GAME_SERVER_SEED names, if any, which add to or replace its users and texts) and listens on
 	/// 127.0.0.1:port, a free port when 0. Returns the base URL, e.g. "http://127.0.0.1:40123".
 	/// </summary>
 	public string Start(int port = 0, string seedFile = null)
 	{
 		Load(seedFile ?? Path.Combine(AppContext.BaseDirectory, "stubs", "GameServer", "users.txt"));
+		if (seedFile == null && Environment.GetEnvironmentVariable("GAME_SERVER_SEED") != null) Load(Environment.GetEnvironmentVariable("GAME_SERVER_SEED"));
 		if (port == 0)
 		{
 			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -134,7 +136,7 @@ public class GameServerStub
 			}
 			weekStart = weekStart.AddDays(7);
 		}
-		if (path.EndsWith("/noticemsg.php")) return "0|";
+		if (path.EndsWith("/noticemsg.php")) return Text("noticemsg", "0|");
 		if (path.EndsWith("/auth.php")) return Auth(path, f);
 		if (path.EndsWith("/game.php")) return Command(f);
 		return null;
@@ -176,6 +178,7 @@ public class GameServerStub
 		foreach (CoGame each in coGames) if (each.status != 0 && now > each.expires) each.status = 0;
 
 		string cmd = f["cmd"];
+		if (Text("fail." + cmd) != "") return Text("fail." + cmd); // a server in trouble answers that command with its error
 		Reply r = new Reply();
 		CoGame g = null;
 		switch (cmd)
@@ -403,13 +406,7 @@ public class GameServerStub
 				if (u.coopLeft > 0) u.coopLeft--;
 				else if (u.gold < COOP_GOLD) return Err(732);
 				else u.gold -= COOP_GOLD;
-				g = new CoGame();
-				g.no = ++serial;
-				g.req = u.id;
-				g.goal = Math.Max(10000, u.highScore / 1000 * 1000); // the two players together reach the best score
-				g.reward = COOP_REWARD;
-				g.expires = now.AddSeconds(COOP_SECONDS);
-				coGames.Add(g);
+				g = NewCoGame(u);
 				CoGameReply(g, r);
 				r.Add("K103", u.coopLeft).Add("K016", u.money).Add("K017", u.gold);
 				break;
@@ -584,6 +581,18 @@ public class GameServerStub
 		return coGames.FirstOrDefault(x => x.no == no && x.status != 0 && (x.req == u.id || x.fr == u.id));
 	}
 
+	CoGame NewCoGame(User u)
+	{
+		CoGame g = new CoGame();
+		g.no = ++serial;
+		g.req = u.id;
+		g.goal = Math.Max(10000, u.highScore / 1000 * 1000); // the two players together reach the best score
+		g.reward = COOP_REWARD;
+		g.expires = now.AddSeconds(COOP_SECONDS);
+		coGames.Add(g);
+		return g;
+	}
+
 	string RequestedIds(User u)
 	{
 		return string.Join(",", coGames.Where(x => x.req == u.id && x.fr != "" && x.status != 0).Select(x => x.fr));
@@ -624,6 +633,15 @@ public class GameServerStub
 				users[u.id] = u;
 			}
 			else if (w[0] == "msg") NewMsg(users[w[1]], w[2], w[3], w.Length > 4 ? w[4] : null);
+			else if (w[0] == "lastweek") users[w[1]].week = weekStart.AddDays(-7);
+			else if (w[0] == "lifeback") users[w[1]].lifeFrom = now.AddSeconds(int.Parse(w[2]) - LIFE_SECONDS);
+			else if (w[0] == "cogame")
+			{
+				CoGame g = NewCoGame(users[w[1]]);
+				g.fr = w[2];
+				g.score1 = int.Parse(w[3]);
+				g.nextCheer = now.AddSeconds(CHEER_SECONDS);
+			}
 			else if (w[0] == "text") texts[w[1]] = line.Substring(line.IndexOf(w[1]) + w[1].Length).Trim();
 		}
 	}

@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using lormevex;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The shops, from the start as a player reaches them; the popup's texts are set to the confirm types' names so a test can read which one shows.</summary>
+public class ShopJobTests : IDisposable
+{
+	readonly Host host = new Host(TextWriter.Null);
+	GameServerStub.User me;
+	int gold, money; // the player's at login, before any gift
+
+	public ShopJobTests()
+	{
+		AndroidActivityStub.Reset();
+		GameData.isSendStart = false;
+		GameData.isWithFriendGame = false;
+	}
+
+	public void Dispose() { SceneTable.server.Stop(); }
+
+	/// <summary>Runs frames until the condition holds, at about 150 a second so a loopback reply comes well inside the game's timeouts.</summary>
+	void Until(Func<bool> condition)
+	{
+		for (int i = 0; i < 600 && !condition(); i++) { host.Wait(0.05f); Thread.Sleep(20); }
+		Assert.True(condition());
+	}
+
+	static string Text(string path) { return GameObject.Find(path).GetComponent<UILabel>().text; }
+	static string Popup()
+	{
+		ErrorPopUp popup = LobbyMain.instance.errorPopUp;
+		return popup.gameObject.active && popup.errorText.gameObject.active ? popup.errorText.text : null;
+	}
+
+	/// <summary>Logs in from the title; <paramref name="seed"/> changes the player's server record first (gifts are taken out unless it keeps them).</summary>
+	void LogIn(Action<GameServerStub.User> seed, bool keepGifts = false)
+	{
+		host.Load("Logo");
+		Until(() => GameObject.Find("kakaoLogInBtn") != null);
+		me = SceneTable.server.users[LitJson.JsonMapper.ToObject(KAKAOTESTDATA.MYINFO)["user_id"].ToString()];
+		if (!keepGifts) me.msgs.RemoveAll(m => m.code.StartsWith("GOLD") || m.code.StartsWith("SYSTEM"));
+		seed(me);
+		gold = me.gold;
+		money = me.money;
+		string[] texts = LobbyMain.instance.errorPopUp.commandString;
+		for (int i = 0; i < texts.Length; i++) texts[i] = ((CONFIRM_TYPE)i).ToString();
+		host.Command("click kakaoLogInBtn");
+		Until(() => GameObject.Find("MainTitleBar") != null);
+	}
+
+	[Fact]
+	public void WithNoHeartLeftStartOffersTheHeartShopWhereGoldBuysHearts()
+	{
+		LogIn(u => u.life = 0);
+		host.Command("click RankingUIMain/startBtn");
+		host.Command("click ItemShopMain/startBtn");
+		Until(() => GameObject.Find("MoreHeartPopUp") != null);
+		host.Command("click MoreHeartPopUp/buyHeartBtn");
+		for (int i = 0; i < 5; i++)
+		{
+			Assert.Equal("x " + Shop.lifePriceList[i].amount, Text("HeartShop/heartNum_" + i));
+			Assert.Equal(Shop.lifePriceList[i].gold.ToString(), Text("HeartShop/price_" + i));
+		}
+		host.Command("click HeartShop/buyBtn_4");
+		Until(() => Popup() == "BUYHEART_COMPLETE" && Text("MainTitleBar/goldText") == (gold - Shop.lifePriceList[4].gold).ToString());
+		Assert.Equal(Shop.lifePriceList[4].amount, me.life);
+		Assert.Equal(me.life, GAME_DATA.life);
+	}
+
+	[Fact]
+	public void WithoutEnoughGoldAHeartOfferShowsTheNoGoldPopupAndSendsNothing()
+	{
+		LogIn(u => u.gold = 3);
+		int life = me.life;
+		host.Command("click RankingUIMain/heartSlot/buyHeartBtn");
+		host.Command("click HeartShop/buyBtn_2");
+		host.Wait(1);
+		Assert.Equal("NOGOLD_TO_BUYHEART", Popup());
+		Assert.Equal(life, me.life);
+		Assert.Equal(3, me.gold);
+		Assert.Equal("3", Text("MainTitleBar/goldText"));
+		host.Command("click confirmBtn");
+		Assert.NotNull(GameObject.Find("GoldShop"));
+	}
+
+	[Fact]
+	public void TheCoinShopSellsCoinsForGoldAndOpensTheCouponLink()
+	{
+		LogIn(u => { });
+		host.Command("click cookieShopBtn");
+		for (int i = 0; i < 5; i++) Assert.Equal(Shop.moneyPriceList[i].gold.ToString(), Text("CookieShop/price_" + i));
+		host.Command("click CookieShop/buyBtn_2");
+		Until(() => Popup() == "BUYCOIN_COMPLETE" && Text("MainTitleBar/cookieText") == (money + Shop.moneyPriceList[2].amount).ToString());
+		Assert.Equal((gold - Shop.moneyPriceList[2].gold).ToString(), Text("MainTitleBar/goldText"));
+		Assert.Equal(money + Shop.moneyPriceList[2].amount, me.money);
+
+		host.Command("click confirmBtn");
+		host.Command("click cuponBtn");
+		TextWriter console = Console.Out;
+		StringWriter opened = new StringWriter();
+		Console.SetOut(opened);
+		try { host.Command("click confirmBtn"); }
+		finally { Console.SetOut(console); }
+		Assert.Equal("[OpenURL] " + SceneTable.server.texts["K075"].Replace("%3D", "="), opened.ToString().Trim());
+	}
+
+	[Fact]
+	public void AGoldPackGoesToTheStoreWhichFailsUnpaidAndWhenPaidTheServerAddsThePack()
+	{
+		LogIn(u => { });
+		host.Command("click goldShopBtn");
+		for (int i = 0; i < 5; i++) Assert.Equal("x " + Shop.goldPriceList[i].gold, Text("GoldShop/goldNum_" + i));
+		host.Command("click GoldShop/buyBtn_1");
+		Assert.Equal("BUYGOLD", Popup());
+		host.Command("click confirmBtn");
+		Until(() => Popup() == "BUYGOLD_FAIL");
+		host.Wait(1);
+		Assert.Equal(gold.ToString(), Text("MainTitleBar/goldText"));
+		Assert.Equal(gold, me.gold);
+
+		host.Command("click confirmBtn");
+		AndroidActivityStub.AnswerPaidForTest();
+		host.Command("click GoldShop/buyBtn_1");
+		host.Command("click confirmBtn");
+		Until(() => Popup() == "BUYGOLD_COMPLETE" && Text("MainTitleBar/goldText") == (gold + Shop.goldPriceList[1].gold).ToString());
+		Assert.Equal(gold + Shop.goldPriceList[1].gold, me.gold);
+	}
+
+	[Fact]
+	public void GiftsReceivedAddToGoldAndCoinsAndAGoldGiftToAFriendTakesFifty()
+	{
+		LogIn(u => u.msgs.Find(m => m.code.StartsWith("SYSTEM")).reward = "GOLD:10,MONEY:100", true);
+		Until(() => Popup() == "RECEIVE_GIFT");
+		host.Command("click confirmBtn");
+		Until(() => Text("MainTitleBar/goldText") == (gold + 50).ToString() && Popup() == GameData.systemGiftMsg);
+		host.Command("click confirmBtn");
+		Until(() => Text("MainTitleBar/goldText") == (gold + 60).ToString() && Text("MainTitleBar/cookieText") == (money + 100).ToString());
+
+		host.Command("click giftBtn");
+		List<string> expected = GAME_DATA.getSortedAppFriendList().ConvertAll(u => u.f_Nick);
+		expected.Remove(GAME_DATA.localUser.f_Nick);
+		List<string> shown = new List<string>();
+		GiftGrid first = null;
+		foreach (Transform row in GameObject.Find("GiftShop/uiGrid").transform)
+		{
+			shown.Add(row.GetComponent<GiftGrid>().nickNameText.text);
+			first = first ?? row.GetComponent<GiftGrid>();
+		}
+		Assert.Equal(expected, shown);
+		first.inviteFriendBtn.SendMessage("OnClick");
+		host.Wait(0.1f);
+		Assert.Equal("SENDGIFT", Popup());
+		host.Command("click confirmBtn");
+		Until(() => Text("MainTitleBar/goldText") == (gold + 10).ToString());
+		Assert.Equal(gold + 10, me.gold);
+		Assert.Contains(SceneTable.server.users[first.uid].msgs, m => m.code.StartsWith("GOLD50:" + me.id));
+	}
+}
