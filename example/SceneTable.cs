@@ -130,7 +130,8 @@ public static class SceneTable
 
 	/// <summary>The item shop's buttons and icons, named from their item number as the shop reads it; the board's
 	/// camera (a screen point is the same world point) and the block's box (the sprite hangs from its top left);
-	/// the objects the lobby and the board both point at; the pause menu, kept inactive until the game pauses.</summary>
+	/// the objects the lobby and the board (or the shop and its start button) both point at; the pause menu, kept
+	/// inactive until the game pauses.</summary>
 	static void GameObjects(ItemShopMain shop, GameMain game)
 	{
 		game.pause.gameObject.SetActiveRecursively(false);
@@ -138,6 +139,8 @@ public static class SceneTable
 		Same(ref lobby.gameUI, game.gameUI);
 		Same(ref lobby.blockBoard, game.blockBoard);
 		Same(ref game.bottomMenu, lobby.bottomMenu);
+		UnityEngine.Object.DestroyImmediate(shop.startBtn.heartSlot.gameObject);
+		shop.startBtn.heartSlot = shop.heartSlot;
 		for (int i = 0; i < 6; i++)
 		{
 			shop.itemBtn[i].name = i + "_itemBtn";

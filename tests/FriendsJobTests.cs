@@ -32,11 +32,7 @@ public class FriendsJobTests : IDisposable
 		if (SceneTable.server != null) SceneTable.server.Stop();
 	}
 
-	void Until(Func<bool> condition)
-	{
-		for (int i = 0; i < 600 && !condition(); i++) { host.Wait(0.05f); Thread.Sleep(20); }
-		Assert.True(condition());
-	}
+	void Until(Func<bool> condition) { Frames.Until(host, condition); }
 
 	static string Text(string path) { return GameObject.Find(path).GetComponent<UILabel>().text; }
 	static string Popup()
@@ -149,7 +145,7 @@ public class FriendsJobTests : IDisposable
 		GAME_DATA.lifeTimeRefreshDate -= TimeSpan.FromSeconds(GameServerStub.LIFE_SECONDS);
 		Until(() => GAME_DATA.life == 4 && GameObject.Find("RankingUIMain/heartSlot/hearts_3") != null);
 		Assert.Contains("LIFETICK complete", log.ToString());
-		Assert.Matches(@"^ [78]:\d\d$", Text("RankingUIMain/heartSlot/lifeTickText"));
+		Until(() => System.Text.RegularExpressions.Regex.IsMatch(Text("RankingUIMain/heartSlot/lifeTickText"), @"^ [78]:\d\d$"));
 	}
 
 	[Fact]

@@ -19,11 +19,7 @@ public class GameJobTests
 	}
 
 	/// <summary>Runs frames, each with a little real time so loopback replies come in, until <paramref name="done"/>.</summary>
-	void Until(Func<bool> done)
-	{
-		for (int i = 0; i < 3000 && !done(); i++) { host.Frame(); Thread.Sleep(1); }
-		Assert.True(done());
-	}
+	void Until(Func<bool> done) { Frames.Until(host, done); }
 
 	void Click(string name)
 	{

@@ -7,12 +7,6 @@ using Xunit;
 public class GameSceneTests
 {
 	/// <summary>Runs frames until the condition holds, pausing now and then so loopback replies arrive well inside the game's timeouts.</summary>
-	static void Until(Host host, Func<bool> condition)
-	{
-		for (int i = 0; i < 300 && !condition(); i++) { host.Wait(0.1f); Thread.Sleep(5); }
-		Assert.True(condition());
-	}
-
 	[Fact]
 	public void LoginFromTheTitleOpensTheLobbyWithTheServersRankingAndTitleBar()
 	{
@@ -21,10 +15,10 @@ public class GameSceneTests
 		host.Load("Logo");
 		try
 		{
-			Until(host, () => GameObject.Find("kakaoLogInBtn") != null);
+			Frames.Until(host, () => GameObject.Find("kakaoLogInBtn") != null);
 			Assert.Null(GameObject.Find("MainTitleBar"));
 			host.Command("click kakaoLogInBtn");
-			Until(host, () => GameObject.Find("MainTitleBar") != null && GameObject.Find("RankingUIMain/rankingUIGrid/rowPrefab") != null);
+			Frames.Until(host, () => GameObject.Find("MainTitleBar") != null && GameObject.Find("RankingUIMain/rankingUIGrid/rowPrefab") != null);
 
 			LitJson.JsonData friends = LitJson.JsonMapper.ToObject(KAKAOTESTDATA.FRIENDSDATA)["app_friends_info"];
 			List<string> expected = new List<string> { LitJson.JsonMapper.ToObject(KAKAOTESTDATA.MYINFO)["nickname"].ToString() };

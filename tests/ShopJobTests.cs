@@ -23,11 +23,7 @@ public class ShopJobTests : IDisposable
 	public void Dispose() { SceneTable.server.Stop(); }
 
 	/// <summary>Runs frames until the condition holds, at about 150 a second so a loopback reply comes well inside the game's timeouts.</summary>
-	void Until(Func<bool> condition)
-	{
-		for (int i = 0; i < 600 && !condition(); i++) { host.Wait(0.05f); Thread.Sleep(20); }
-		Assert.True(condition());
-	}
+	void Until(Func<bool> condition) { Frames.Until(host, condition); }
 
 	static string Text(string path) { return GameObject.Find(path).GetComponent<UILabel>().text; }
 	static string Popup()

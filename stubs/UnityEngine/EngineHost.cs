@@ -26,6 +26,11 @@ namespace UnityEngine
 		/// <summary>Drops every object, queued action, time and (in-memory) preference.</summary>
 		public static void Reset()
 		{
+			foreach (GameObject go in objects)
+			{
+				go.destroyed = true;
+				foreach (Component c in go.components) c.destroyed = true;
+			}
 			objects.Clear(); destroyQueue.Clear(); later.Clear(); pendingAwake.Clear();
 			loading = false; quitRequested = false; onLoadLevel = null;
 			Time.Reset();
