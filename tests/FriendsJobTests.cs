@@ -34,12 +34,6 @@ public class FriendsJobTests : IDisposable
 
 	void Until(Func<bool> condition) { Frames.Until(host, condition); }
 
-	static string Text(string path) { return GameObject.Find(path).GetComponent<UILabel>().text; }
-	static string Popup()
-	{
-		ErrorPopUp popup = LobbyMain.instance.errorPopUp;
-		return popup.gameObject.active && popup.errorText.gameObject.active ? popup.errorText.text : null;
-	}
 	static List<FriendRankingGrid> Rows(string screen)
 	{
 		return GameObject.Find(screen + "/rankingUIGrid").GetComponentsInChildren<FriendRankingGrid>(true).Where(r => r.uid != "addUserSecretUid").ToList();
@@ -48,16 +42,7 @@ public class FriendsJobTests : IDisposable
 	/// <summary>Logs in from the title after <paramref name="seed"/> changes the player's server record; the gifts are taken out.</summary>
 	void LogIn(Action<GameServerStub.User> seed)
 	{
-		host.Load("Logo");
-		Until(() => GameObject.Find("kakaoLogInBtn") != null);
-		me = SceneTable.server.users[ME];
-		me.msgs.RemoveAll(m => m.code.StartsWith("GOLD") || m.code.StartsWith("SYSTEM"));
-		seed(me);
-		string[] texts = LobbyMain.instance.errorPopUp.commandString;
-		for (int i = 0; i < texts.Length; i++) texts[i] = ((CONFIRM_TYPE)i).ToString();
-		texts[(int)CONFIRM_TYPE.EVENT_INVITE] = "{0}:{1}";
-		host.Command("click kakaoLogInBtn");
-		Until(() => GameObject.Find("MainTitleBar") != null);
+		me = Frames.LogIn(host, u => { seed(u); LobbyMain.instance.errorPopUp.commandString[(int)CONFIRM_TYPE.EVENT_INVITE] = "{0}:{1}"; });
 	}
 
 	[Fact]
@@ -66,14 +51,14 @@ public class FriendsJobTests : IDisposable
 		LogIn(u => u.life = 3);
 		host.Command("click messageMenuBtn");
 		Until(() => GameObject.Find("Message/uiGrid/messageGrid/receiveHeartBtn") != null);
-		Assert.Equal("Friend03", Text("Message/uiGrid/messageGrid/nickNameText"));
+		Assert.Equal("Friend03", Frames.Text("Message/uiGrid/messageGrid/nickNameText"));
 		host.Command("click Message/uiGrid/messageGrid/receiveHeartBtn");
 		Until(() => GameObject.Find("Message/heartSlot/hearts_3") != null);
 		Assert.Equal(4, me.life);
 		Assert.Null(GameObject.Find("Message/heartSlot/hearts_4"));
 		host.Command("click Message/closeBtn");
 		host.Command("click messageMenuBtn");
-		Until(() => Popup() == "NOMESSAGE");
+		Until(() => Frames.Popup() == "NOMESSAGE");
 	}
 
 	[Fact]
@@ -83,7 +68,7 @@ public class FriendsJobTests : IDisposable
 		FriendRankingGrid first = Rows("RankingUIMain")[0];
 		first.dateString = new[] { "{0}h{1}m", "{0}m{1}s" };
 		host.Command("click rowPrefab/sendHeartBtn");
-		Assert.Equal("PREMIUM_SENDHEART", Popup());
+		Assert.Equal("PREMIUM_SENDHEART", Frames.Popup());
 		host.Command("click ErrorPopUp/confirmBtn");
 		Until(() => first.sendHeartDisable.active);
 		Assert.False(first.sendHeartBtn.active);
@@ -94,7 +79,7 @@ public class FriendsJobTests : IDisposable
 		Assert.Contains("Player님이 " + first.nickNameText.text + "님께 하트를 보냈습니다.", log.ToString());
 
 		host.Command("click rowPrefab/sendHeartBtn");
-		Assert.Equal(Rows("RankingUIMain")[1].nickNameText.text + "SENDHEART", Popup());
+		Assert.Equal(Rows("RankingUIMain")[1].nickNameText.text + "SENDHEART", Frames.Popup());
 	}
 
 	[Fact]
@@ -108,19 +93,19 @@ public class FriendsJobTests : IDisposable
 		Assert.DoesNotContain("10000000000000002", listed);
 		Assert.Equal(16, listed.Count); // the add-friend row and the 15 not invited
 		host.Command("click InviteFriend/uiGrid/rowPrefab/inviteFriendBtn");
-		Assert.Equal("Friend01님을 초대할까요?INVITE_FRIEND", Popup());
+		Assert.Equal("Friend01님을 초대할까요?INVITE_FRIEND", Frames.Popup());
 		host.Command("click ErrorPopUp/confirmBtn");
-		Until(() => Popup() == "2:" + GameServerStub.INVITE_REWARD);
+		Until(() => Frames.Popup() == "2:" + GameServerStub.INVITE_REWARD);
 		Assert.Contains("[messenger] to user 10000000000000001 (invite): Player님이 Friend01님을 캔디팡으로 초대합니다.", log.ToString());
 		host.Command("click ErrorPopUp/confirmBtn");
-		Assert.Equal((money + GameServerStub.INVITE_REWARD).ToString(), Text("MainTitleBar/cookieText"));
+		Assert.Equal((money + GameServerStub.INVITE_REWARD).ToString(), Frames.Text("MainTitleBar/cookieText"));
 	}
 
 	[Fact]
 	public void ANewWeekShowsLastWeeksRankingThenThisWeeksWithTheResetTimerAndLifeTickGivesTheDueHeart()
 	{
 		LogIn(u => { u.week = u.week.AddDays(-7); u.life = 3; });
-		Until(() => Popup() == SceneTable.server.texts["K079"]);
+		Until(() => Frames.Popup() == SceneTable.server.texts["K079"]);
 		host.Command("click ErrorPopUp/confirmBtn");
 		List<int> last = Rows("LastWeekRanking").Select(r => SceneTable.server.users[r.uid].lastWeekScore).ToList();
 		Assert.Equal(17, last.Count);
@@ -138,14 +123,14 @@ public class FriendsJobTests : IDisposable
 		Assert.InRange(GAME_DATA.getResetLiftTime() - reset.TotalSeconds, -3, 1);
 		Assert.Matches(@"^(\d+d\d+h|\d+:\d+:\d+)$", ranking.resetTime.text);
 
-		Assert.Matches(@"^ [78]:\d\d$", Text("RankingUIMain/heartSlot/lifeTickText"));
+		Assert.Matches(@"^ [78]:\d\d$", Frames.Text("RankingUIMain/heartSlot/lifeTickText"));
 		Assert.Null(GameObject.Find("RankingUIMain/heartSlot/hearts_3"));
 		// Eight minutes pass on both clocks: the heart is due, LIFETICK brings it and the next one's timer.
 		SceneTable.server.clockOffset = TimeSpan.FromSeconds(GameServerStub.LIFE_SECONDS);
 		GAME_DATA.lifeTimeRefreshDate -= TimeSpan.FromSeconds(GameServerStub.LIFE_SECONDS);
 		Until(() => GAME_DATA.life == 4 && GameObject.Find("RankingUIMain/heartSlot/hearts_3") != null);
 		Assert.Contains("LIFETICK complete", log.ToString());
-		Until(() => System.Text.RegularExpressions.Regex.IsMatch(Text("RankingUIMain/heartSlot/lifeTickText"), @"^ [78]:\d\d$"));
+		Until(() => System.Text.RegularExpressions.Regex.IsMatch(Frames.Text("RankingUIMain/heartSlot/lifeTickText"), @"^ [78]:\d\d$"));
 	}
 
 	[Fact]
@@ -153,17 +138,17 @@ public class FriendsJobTests : IDisposable
 	{
 		AndroidActivityStub.executeURL = "kakao://exec?chatRoomId=777&clientToken=tok&title=Room";
 		LogIn(u => u.msgs.Add(new GameServerStub.Msg { code = "GOLD50:" + FRIEND03 + ":99", reward = "GOLD:50" }));
-		Until(() => Popup() == SceneTable.server.texts["K088"]);
+		Until(() => Frames.Popup() == SceneTable.server.texts["K088"]);
 		Assert.True(GAME_DATA.isChattingPlus);
 		Assert.NotNull(GameObject.Find("RankingUIChatMain/sendResultBtn"));
 		host.Command("click ErrorPopUp/confirmBtn");
 		Assert.Contains("[messenger] to chat room 777 (): " + SceneTable.server.texts["K087"].Replace("{from}", "Player"), log.ToString());
-		Assert.Equal("RECEIVE_GIFT", Popup()); // the welcome goes on to the popups that follow it
+		Assert.Equal("RECEIVE_GIFT", Frames.Popup()); // the welcome goes on to the popups that follow it
 		host.Command("click ErrorPopUp/confirmBtn");
 		Until(() => me.chatroom == "777");
 
 		host.Command("click sendResultBtn");
-		Assert.Equal(SceneTable.server.texts["K091"], Popup());
+		Assert.Equal(SceneTable.server.texts["K091"], Frames.Popup());
 		host.Command("click ErrorPopUp/confirmBtn");
 		Assert.Contains("[messenger] to chat room 777 (): " + GameData.GetRankingString(), log.ToString());
 

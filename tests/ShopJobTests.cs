@@ -25,27 +25,11 @@ public class ShopJobTests : IDisposable
 	/// <summary>Runs frames until the condition holds, at about 150 a second so a loopback reply comes well inside the game's timeouts.</summary>
 	void Until(Func<bool> condition) { Frames.Until(host, condition); }
 
-	static string Text(string path) { return GameObject.Find(path).GetComponent<UILabel>().text; }
-	static string Popup()
-	{
-		ErrorPopUp popup = LobbyMain.instance.errorPopUp;
-		return popup.gameObject.active && popup.errorText.gameObject.active ? popup.errorText.text : null;
-	}
 
 	/// <summary>Logs in from the title; <paramref name="seed"/> changes the player's server record first (gifts are taken out unless it keeps them).</summary>
 	void LogIn(Action<GameServerStub.User> seed, bool keepGifts = false)
 	{
-		host.Load("Logo");
-		Until(() => GameObject.Find("kakaoLogInBtn") != null);
-		me = SceneTable.server.users[LitJson.JsonMapper.ToObject(KAKAOTESTDATA.MYINFO)["user_id"].ToString()];
-		if (!keepGifts) me.msgs.RemoveAll(m => m.code.StartsWith("GOLD") || m.code.StartsWith("SYSTEM"));
-		seed(me);
-		gold = me.gold;
-		money = me.money;
-		string[] texts = LobbyMain.instance.errorPopUp.commandString;
-		for (int i = 0; i < texts.Length; i++) texts[i] = ((CONFIRM_TYPE)i).ToString();
-		host.Command("click kakaoLogInBtn");
-		Until(() => GameObject.Find("MainTitleBar") != null);
+		me = Frames.LogIn(host, u => { seed(u); gold = u.gold; money = u.money; }, keepGifts);
 	}
 
 	[Fact]
@@ -58,11 +42,11 @@ public class ShopJobTests : IDisposable
 		host.Command("click MoreHeartPopUp/buyHeartBtn");
 		for (int i = 0; i < 5; i++)
 		{
-			Assert.Equal("x " + Shop.lifePriceList[i].amount, Text("HeartShop/heartNum_" + i));
-			Assert.Equal(Shop.lifePriceList[i].gold.ToString(), Text("HeartShop/price_" + i));
+			Assert.Equal("x " + Shop.lifePriceList[i].amount, Frames.Text("HeartShop/heartNum_" + i));
+			Assert.Equal(Shop.lifePriceList[i].gold.ToString(), Frames.Text("HeartShop/price_" + i));
 		}
 		host.Command("click HeartShop/buyBtn_4");
-		Until(() => Popup() == "BUYHEART_COMPLETE" && Text("MainTitleBar/goldText") == (gold - Shop.lifePriceList[4].gold).ToString());
+		Until(() => Frames.Popup() == "BUYHEART_COMPLETE" && Frames.Text("MainTitleBar/goldText") == (gold - Shop.lifePriceList[4].gold).ToString());
 		Assert.Equal(Shop.lifePriceList[4].amount, me.life);
 		Assert.Equal(me.life, GAME_DATA.life);
 	}
@@ -75,10 +59,10 @@ public class ShopJobTests : IDisposable
 		host.Command("click RankingUIMain/heartSlot/buyHeartBtn");
 		host.Command("click HeartShop/buyBtn_2");
 		host.Wait(1);
-		Assert.Equal("NOGOLD_TO_BUYHEART", Popup());
+		Assert.Equal("NOGOLD_TO_BUYHEART", Frames.Popup());
 		Assert.Equal(life, me.life);
 		Assert.Equal(3, me.gold);
-		Assert.Equal("3", Text("MainTitleBar/goldText"));
+		Assert.Equal("3", Frames.Text("MainTitleBar/goldText"));
 		host.Command("click confirmBtn");
 		Assert.NotNull(GameObject.Find("GoldShop"));
 	}
@@ -88,10 +72,10 @@ public class ShopJobTests : IDisposable
 	{
 		LogIn(u => { });
 		host.Command("click cookieShopBtn");
-		for (int i = 0; i < 5; i++) Assert.Equal(Shop.moneyPriceList[i].gold.ToString(), Text("CookieShop/price_" + i));
+		for (int i = 0; i < 5; i++) Assert.Equal(Shop.moneyPriceList[i].gold.ToString(), Frames.Text("CookieShop/price_" + i));
 		host.Command("click CookieShop/buyBtn_2");
-		Until(() => Popup() == "BUYCOIN_COMPLETE" && Text("MainTitleBar/cookieText") == (money + Shop.moneyPriceList[2].amount).ToString());
-		Assert.Equal((gold - Shop.moneyPriceList[2].gold).ToString(), Text("MainTitleBar/goldText"));
+		Until(() => Frames.Popup() == "BUYCOIN_COMPLETE" && Frames.Text("MainTitleBar/cookieText") == (money + Shop.moneyPriceList[2].amount).ToString());
+		Assert.Equal((gold - Shop.moneyPriceList[2].gold).ToString(), Frames.Text("MainTitleBar/goldText"));
 		Assert.Equal(money + Shop.moneyPriceList[2].amount, me.money);
 
 		host.Command("click confirmBtn");
@@ -109,20 +93,20 @@ public class ShopJobTests : IDisposable
 	{
 		LogIn(u => { });
 		host.Command("click goldShopBtn");
-		for (int i = 0; i < 5; i++) Assert.Equal("x " + Shop.goldPriceList[i].gold, Text("GoldShop/goldNum_" + i));
+		for (int i = 0; i < 5; i++) Assert.Equal("x " + Shop.goldPriceList[i].gold, Frames.Text("GoldShop/goldNum_" + i));
 		host.Command("click GoldShop/buyBtn_1");
-		Assert.Equal("BUYGOLD", Popup());
+		Assert.Equal("BUYGOLD", Frames.Popup());
 		host.Command("click confirmBtn");
-		Until(() => Popup() == "BUYGOLD_FAIL");
+		Until(() => Frames.Popup() == "BUYGOLD_FAIL");
 		host.Wait(1);
-		Assert.Equal(gold.ToString(), Text("MainTitleBar/goldText"));
+		Assert.Equal(gold.ToString(), Frames.Text("MainTitleBar/goldText"));
 		Assert.Equal(gold, me.gold);
 
 		host.Command("click confirmBtn");
 		AndroidActivityStub.AnswerPaidForTest();
 		host.Command("click GoldShop/buyBtn_1");
 		host.Command("click confirmBtn");
-		Until(() => Popup() == "BUYGOLD_COMPLETE" && Text("MainTitleBar/goldText") == (gold + Shop.goldPriceList[1].gold).ToString());
+		Until(() => Frames.Popup() == "BUYGOLD_COMPLETE" && Frames.Text("MainTitleBar/goldText") == (gold + Shop.goldPriceList[1].gold).ToString());
 		Assert.Equal(gold + Shop.goldPriceList[1].gold, me.gold);
 	}
 
@@ -130,11 +114,11 @@ public class ShopJobTests : IDisposable
 	public void GiftsReceivedAddToGoldAndCoinsAndAGoldGiftToAFriendTakesFifty()
 	{
 		LogIn(u => u.msgs.Find(m => m.code.StartsWith("SYSTEM")).reward = "GOLD:10,MONEY:100", true);
-		Until(() => Popup() == "RECEIVE_GIFT");
+		Until(() => Frames.Popup() == "RECEIVE_GIFT");
 		host.Command("click confirmBtn");
-		Until(() => Text("MainTitleBar/goldText") == (gold + 50).ToString() && Popup() == GameData.systemGiftMsg);
+		Until(() => Frames.Text("MainTitleBar/goldText") == (gold + 50).ToString() && Frames.Popup() == GameData.systemGiftMsg);
 		host.Command("click confirmBtn");
-		Until(() => Text("MainTitleBar/goldText") == (gold + 60).ToString() && Text("MainTitleBar/cookieText") == (money + 100).ToString());
+		Until(() => Frames.Text("MainTitleBar/goldText") == (gold + 60).ToString() && Frames.Text("MainTitleBar/cookieText") == (money + 100).ToString());
 
 		host.Command("click giftBtn");
 		List<string> expected = GAME_DATA.getSortedAppFriendList().ConvertAll(u => u.f_Nick);
@@ -149,9 +133,9 @@ public class ShopJobTests : IDisposable
 		Assert.Equal(expected, shown);
 		first.inviteFriendBtn.SendMessage("OnClick");
 		host.Wait(0.1f);
-		Assert.Equal("SENDGIFT", Popup());
+		Assert.Equal("SENDGIFT", Frames.Popup());
 		host.Command("click confirmBtn");
-		Until(() => Text("MainTitleBar/goldText") == (gold + 10).ToString());
+		Until(() => Frames.Text("MainTitleBar/goldText") == (gold + 10).ToString());
 		Assert.Equal(gold + 10, me.gold);
 		Assert.Contains(SceneTable.server.users[first.uid].msgs, m => m.code.StartsWith("GOLD50:" + me.id));
 	}
