@@ -96,7 +96,7 @@ public class FriendsJobTests : IDisposable
 		Assert.Equal("Friend01님을 초대할까요?INVITE_FRIEND", Frames.Popup());
 		host.Command("click ErrorPopUp/confirmBtn");
 		Until(() => Frames.Popup() == "2:" + GameServerStub.INVITE_REWARD);
-		Assert.Contains("[messenger] to user 10000000000000001 (invite): Player님이 Friend01님을 캔디팡으로 초대합니다.", log.ToString());
+		Assert.Contains("[messenger] to user 10000000000000001 (invite): " + lormevex.MsgString.INVITE_DEFAULT.Replace("{from}", "Player").Replace("{to}", "Friend01"), log.ToString());
 		host.Command("click ErrorPopUp/confirmBtn");
 		Assert.Equal((money + GameServerStub.INVITE_REWARD).ToString(), Frames.Text("MainTitleBar/cookieText"));
 	}
