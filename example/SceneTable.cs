@@ -110,16 +110,17 @@ public static class SceneTable
 	/// <summary>Objects the scene kept inactive until the code shows them.</summary>
 	public static void AfterLoad(string scene)
 	{
-		if (scene == "Game") SceneStandIn.Get<EventPopUp>().gameObject.SetActiveRecursively(false);
-		if (scene == "Game") GameObjects(SceneStandIn.Get<ItemShopMain>(), SceneStandIn.Get<GameMain>());
+		if (scene != "Game") return;
+		SceneStandIn.Get<EventPopUp>().gameObject.SetActiveRecursively(false);
+		GameObjects(SceneStandIn.Get<ItemShopMain>(), SceneStandIn.Get<GameMain>());
 		// The sounds sat on the SoundManager object, which finds them by name when it wakes.
-		if (scene == "Game") foreach (Component screen in new Component[] { SceneStandIn.Get<LobbyMain>(), SceneStandIn.Get<GameMain>() })
+		foreach (Component screen in new Component[] { SceneStandIn.Get<LobbyMain>(), SceneStandIn.Get<GameMain>() })
 			foreach (AudioSource sound in screen.GetComponentsInChildren<AudioSource>(true)) sound.transform.parent = SceneStandIn.Get<SoundManager>().transform;
 		// The image notice's pictures (its background and the notice) sat in its scrolling panel.
-		if (scene == "Game") for (int i = 0; i < 2; i++) new GameObject("image_" + i).AddComponent<EventImageDownLoader>().transform.parent = SceneStandIn.Get<InGameNotice>().panel.transform;
-		if (scene == "Game") Viewport(SceneStandIn.Get<UIViewport>(), SceneStandIn.Get<GameMain>());
+		for (int i = 0; i < 2; i++) new GameObject("image_" + i).AddComponent<EventImageDownLoader>().transform.parent = SceneStandIn.Get<InGameNotice>().panel.transform;
+		Viewport(SceneStandIn.Get<UIViewport>(), SceneStandIn.Get<GameMain>());
 		// The bottom menu's buttons and badges sat in the bottom menu, which the title and the game hide.
-		if (scene == "Game") foreach (GameObject go in BottomMenu(SceneStandIn.Get<LobbyMain>())) go.transform.parent = SceneStandIn.Get<LobbyMain>().bottomMenu.transform;
+		foreach (GameObject go in BottomMenu(SceneStandIn.Get<LobbyMain>())) go.transform.parent = SceneStandIn.Get<LobbyMain>().bottomMenu.transform;
 	}
 
 	static GameObject[] BottomMenu(LobbyMain l)

@@ -34,9 +34,7 @@ namespace UnityEngine
 			return copy;
 		}
 		public static void Destroy(Object obj) { if (obj != null) EngineHost.destroyQueue.Add(obj); }
-		public static void Destroy(Object obj, float delay) { Destroy(obj); }
 		public static void DestroyImmediate(Object obj) { EngineHost.DestroyNow(obj); }
-		public static void DontDestroyOnLoad(Object obj) { }
 	}
 
 	public sealed class GameObject : Object
@@ -44,7 +42,6 @@ namespace UnityEngine
 		internal readonly List<Component> components = new List<Component>();
 		bool mActive = true;
 		public string tag = "Untagged";
-		public int layer;
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
@@ -76,8 +73,6 @@ namespace UnityEngine
 				}
 			}
 		}
-		public bool activeSelf { get { return mActive; } }
-		public void SetActive(bool value) { active = value; }
 		public void SetActiveRecursively(bool state)
 		{
 			active = state;
@@ -101,11 +96,6 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponent<T>() where T : class { return GetComponent(typeof(T)) as T; }
-		public T GetComponentInChildren<T>() where T : class
-		{
-			T[] all = GetComponentsInChildren<T>();
-			return all.Length > 0 ? all[0] : null;
-		}
 		public T[] GetComponentsInChildren<T>() where T : class { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : class
 		{
@@ -149,7 +139,6 @@ namespace UnityEngine
 		public GUIText guiText { get { return gameObject.guiText; } }
 		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 		public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
-		public T GetComponentInChildren<T>() where T : class { return gameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() where T : class { return gameObject.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : class { return gameObject.GetComponentsInChildren<T>(includeInactive); }
 		public void SendMessage(string methodName) { gameObject.SendMessage(methodName); }
@@ -184,7 +173,6 @@ namespace UnityEngine
 		}
 		public Quaternion rotation { get { return localRotation; } set { localRotation = value; } }
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-		public Vector3 eulerAngles { get { return localEulerAngles; } set { localEulerAngles = value; } }
 		public void Rotate(Vector3 euler) { localEulerAngles = localEulerAngles + euler; }
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 		public int childCount { get { return children.Count; } }
@@ -250,12 +238,6 @@ namespace UnityEngine
 			EngineHost.Step(co);
 			return co;
 		}
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			MethodInfo m = EngineHost.FindMethod(GetType(), methodName, value == null ? 0 : 1);
-			return StartCoroutine((IEnumerator)m.Invoke(this, value == null ? null : new object[] { value }));
-		}
 		public void StopCoroutine(string methodName)
 		{
 			foreach (Coroutine co in coroutines.FindAll(c => c.methodName == methodName)) { co.done = true; coroutines.Remove(co); }
@@ -266,9 +248,5 @@ namespace UnityEngine
 			coroutines.Clear();
 		}
 		public void Invoke(string methodName, float time) { invokes.Add(new KeyValuePair<string, float>(methodName, Time.time + time)); }
-		public void CancelInvoke() { invokes.Clear(); }
-		public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.Key == methodName); }
-		public bool IsInvoking(string methodName) { return invokes.Exists(i => i.Key == methodName); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

@@ -47,7 +47,6 @@ namespace UnityEngine
 
 		public bool isDone { get { return done; } }
 		public string error { get { return mError; } }
-		public byte[] bytesData { get { return bytes; } }
 		public string text { get { return done && bytes != null ? System.Text.Encoding.UTF8.GetString(bytes) : ""; } }
 		public Texture2D texture
 		{

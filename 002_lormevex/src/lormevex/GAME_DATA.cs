@@ -80,8 +80,7 @@ namespace lormevex{
 		/// </summary>
 		public static int getLifeTick()
 		{
-			TimeSpan timeSpan = DateTime.Now - lifeTimeRefreshDate;
-			return (lifeTime - (int)timeSpan.TotalSeconds);
+			return secondsLeft(lifeTime, lifeTimeRefreshDate);
 		}
 		
 		/// <summary>
@@ -91,8 +90,7 @@ namespace lormevex{
 		{
 			GameUser user = getUser(uid);
 			if(user == null) return 0;
-			TimeSpan timeSpan = DateTime.Now - user.nextMessageDate;
-			return (user.nextMessage - (int)timeSpan.TotalSeconds);
+			return secondsLeft(user.nextMessage, user.nextMessageDate);
 		}
 		
 		/// <summary>
@@ -100,8 +98,15 @@ namespace lormevex{
 		/// </summary>
 		public static int getResetLiftTime()
 		{
-			TimeSpan timeSpan = DateTime.Now - resetLiftDate;
-			return (resetLiftTime - (int)timeSpan.TotalSeconds);
+			return secondsLeft(resetLiftTime, resetLiftDate);
+		}
+		
+		/// <summary>
+		/// What is left of <paramref name="seconds"/> counted from <paramref name="since"/>.
+		/// </summary>
+		private static int secondsLeft(int seconds, DateTime since)
+		{
+			return seconds - (int)(DateTime.Now - since).TotalSeconds;
 		}
 		
 		/// <summary>
