@@ -1,6 +1,6 @@
 // The scene stand-in (the host's part, not the engine): scenes are not written. Loading a scene creates
 // its root components, then fills every serialized reference the scene would have set with a blank
-// object named after the field, shares the one instance of each of the game's screen components (the roots
+// object named after the field (and each field of a [System.Serializable] class of the game's with a new one), shares the one instance of each of the game's screen components (the roots
 // and the components the roots point at), and adds from SceneTable only what a scene held that the code
 // cannot work without.
 using System;
@@ -75,6 +75,7 @@ public static class SceneStandIn
 			if (SceneTable.IsPrefab(fieldName)) EngineHost.MakeAsset(c.gameObject);
 			return c;
 		}
+		if (type.IsDefined(typeof(SerializableAttribute), false) && !type.IsSubclassOf(typeof(Delegate)) && type.Assembly == owner.GetType().Assembly) return Activator.CreateInstance(type);
 		return null;
 	}
 

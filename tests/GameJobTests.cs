@@ -110,6 +110,10 @@ public class GameJobTests
 		host.Command("click resultBoardCloseBtn");
 		Assert.True(LobbyMain.instance.levelUpPopUp.gameObject.active);
 		Assert.Equal(4, lormevex.GAME_DATA.localUser.level);
+		LevelUpPopUp levelUp = LobbyMain.instance.levelUpPopUp;
+		host.Wait(1); // ShowLevel runs when the 0.5 s cloud tween ends
+		Assert.Equal("4", levelUp.levelNumber.GetComponent<UILabel>().text);
+		Assert.Equal(lormevex.PlayResult.LVUPGOLD.ToString(), levelUp.goldCount.text);
 		host.Command("click LevelUpPopUp/confirmBtn");
 		Assert.True(LobbyMain.instance.rankUpPopUp.gameObject.active);
 		lormevex.GameUser passed = lormevex.GAME_DATA.getFriendRanking().Find(u => u.f_Nick == LobbyMain.instance.rankUpPopUp.nickName_1.text);
