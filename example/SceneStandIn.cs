@@ -4,7 +4,6 @@
 // and the components the roots point at), and adds from SceneTable only what a scene held that the code
 // cannot work without.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -100,8 +99,7 @@ public static class SceneStandIn
 					for (int i = 0; i < n; i++) arr.SetValue(ft.GetElementType() == typeof(string) ? "" : Blank(ft.GetElementType(), c, f.Name + "_" + i), i);
 					value = arr;
 				}
-				else if ((object)(value as Object) == null && value == null) value = Blank(ft, c, f.Name);
-				else if (value == null && ft.IsGenericType && typeof(IList).IsAssignableFrom(ft)) value = Activator.CreateInstance(ft);
+				else if (value == null) value = Blank(ft, c, f.Name);
 				if (value != null || !ft.IsValueType) f.SetValue(c, value);
 			}
 	}

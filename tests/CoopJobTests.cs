@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using lormevex;
 using UnityEngine;
@@ -40,7 +39,7 @@ public class CoopJobTests : IDisposable
 	{
 		Click("WithFriendResult/startBtn");
 		Click("ItemShopMain/startBtn");
-		Until(() => (bool)typeof(GameMain).GetField("isOnGame", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(LobbyMain.instance.gameMain));
+		Until(() => (bool)Frames.Field(LobbyMain.instance.gameMain, "isOnGame"));
 		Assert.Equal(Score(CoopData.lastCoGameData.goalScore), LobbyMain.instance.gameMain.missionScoreText.text);
 		for (int i = 0; i < 7; i++)
 			for (int j = 0; j < 7; j++) host.Command("tap " + (50 + 90 * j) + " " + (691 - 90 * i));

@@ -15,6 +15,9 @@ static class Frames
 		Assert.True(done());
 	}
 
+	/// <summary>A non-public instance field's value, read as the test needs it.</summary>
+	public static object Field(object o, string name) { return o.GetType().GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(o); }
+
 	public static string Text(string path) { return GameObject.Find(path).GetComponent<UILabel>().text; }
 
 	/// <summary>The open popup's text: with LogIn's labels, the name of its confirm type.</summary>

@@ -139,11 +139,10 @@ public class FriendsJobTests : IDisposable
 		AndroidActivityStub.executeURL = "kakao://exec?chatRoomId=777&clientToken=tok&title=Room";
 		// The link's own auto login shows the button early; the player taps it once the title's server check has
 		// run its auto login too, since a tap while one runs loses the login's handlers when that one ends.
-		System.Reflection.FieldInfo autoLogin = typeof(LormevexServer).GetField("isAutologining", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 		LogIn(u =>
 		{
 			u.msgs.Add(new GameServerStub.Msg { code = "GOLD50:" + FRIEND03 + ":99", reward = "GOLD:50" });
-			Until(() => System.Text.RegularExpressions.Regex.Matches(log.ToString(), "==== AutoLogin|Already AutoLogin").Count == 2 && !(bool)autoLogin.GetValue(LormevexServer.instance));
+			Until(() => System.Text.RegularExpressions.Regex.Matches(log.ToString(), "==== AutoLogin|Already AutoLogin").Count == 2 && !(bool)Frames.Field(LormevexServer.instance, "isAutologining"));
 		});
 		Until(() => Frames.Popup() == SceneTable.server.texts["K088"]);
 		Assert.True(GAME_DATA.isChattingPlus);

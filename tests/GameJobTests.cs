@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -27,8 +26,7 @@ public class GameJobTests
 		host.Command("click " + name);
 	}
 
-	static object Field(object o, string name) { return o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o); }
-	static int Score(GameMain game) { return (Sint)Field(game, "score"); }
+	static int Score(GameMain game) { return (Sint)Frames.Field(game, "score"); }
 
 	/// <summary>Login, the item shop with the given item buttons, start; returns once the blocks have landed.</summary>
 	GameMain Play(params string[] items)
@@ -38,14 +36,14 @@ public class GameJobTests
 		foreach (string item in items) host.Command("click " + item);
 		host.Command("click ItemShopMain/startBtn");
 		GameMain game = LobbyMain.instance.gameMain;
-		Until(() => (bool)Field(game, "isOnGame"));
+		Until(() => (bool)Frames.Field(game, "isOnGame"));
 		return game;
 	}
 
 	/// <summary>The cells of the same colour joined to (row, col).</summary>
 	static List<Vector2> Group(GameMain game, int row, int col)
 	{
-		int[][] board = (int[][])Field(game, "blocksNum");
+		int[][] board = (int[][])Frames.Field(game, "blocksNum");
 		List<Vector2> group = new List<Vector2> { new Vector2(row, col) };
 		for (int k = 0; k < group.Count; k++)
 			foreach (Vector2 d in new[] { new Vector2(0, 1), new Vector2(1, 0), new Vector2(0, -1), new Vector2(-1, 0) })
@@ -61,7 +59,7 @@ public class GameJobTests
 	{
 		for (int i = 0; i < 7; i++)
 			for (int j = 0; j < 7; j++)
-				if (((int[][])Field(game, "blocksNum"))[i][j] < 10 && size(Group(game, i, j).Count)) return new Vector2(i, j);
+				if (((int[][])Frames.Field(game, "blocksNum"))[i][j] < 10 && size(Group(game, i, j).Count)) return new Vector2(i, j);
 		throw new Exception("no such group on the board");
 	}
 
@@ -90,7 +88,7 @@ public class GameJobTests
 		Assert.Equal("1700", bar.cookieText.text);
 		host.Command("click ItemShopMain/startBtn");
 		GameMain game = LobbyMain.instance.gameMain;
-		Until(() => (bool)Field(game, "isOnGame"));
+		Until(() => (bool)Frames.Field(game, "isOnGame"));
 		Assert.Equal("ITM2", lormevex.GAME_DATA.usingItems);
 		Assert.Equal(4, lormevex.GAME_DATA.life);
 		Assert.Equal(1700, me.money);
@@ -125,14 +123,14 @@ public class GameJobTests
 	{
 		GameMain game = Play();
 		Vector2 small = Find(game, n => n < 3);
-		tk2dAnimatedSprite block = ((tk2dAnimatedSprite[][])Field(game, "blocks"))[(int)small.x][(int)small.y];
+		tk2dAnimatedSprite block = ((tk2dAnimatedSprite[][])Frames.Field(game, "blocks"))[(int)small.x][(int)small.y];
 		Tap(small);
 		Assert.Equal(0, Score(game));
-		Assert.Same(block, ((tk2dAnimatedSprite[][])Field(game, "blocks"))[(int)small.x][(int)small.y]);
+		Assert.Same(block, ((tk2dAnimatedSprite[][])Frames.Field(game, "blocks"))[(int)small.x][(int)small.y]);
 
 		Vector2 cell = Find(game, n => n >= 3 && n <= 10);
 		int n = Group(game, (int)cell.x, (int)cell.y).Count;
-		block = ((tk2dAnimatedSprite[][])Field(game, "blocks"))[(int)cell.x][(int)cell.y];
+		block = ((tk2dAnimatedSprite[][])Frames.Field(game, "blocks"))[(int)cell.x][(int)cell.y];
 		Tap(cell);
 		Assert.Equal((135 + (n - 3) * 45) * n, Score(game));
 		Assert.True(block.transform.position.y > 736); // it drops in anew from above the board
@@ -157,7 +155,7 @@ public class GameJobTests
 	{
 		GameMain game = Play();
 		host.Wait(61);
-		Assert.False((bool)Field(game, "isOnGame"));
+		Assert.False((bool)Frames.Field(game, "isOnGame"));
 		Assert.True(game.timeOver.gameObject.active);
 		Tap(Find(game, n => n >= 3));
 		Assert.Equal(0, Score(game));
