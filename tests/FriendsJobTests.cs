@@ -158,6 +158,11 @@ public class FriendsJobTests : IDisposable
 		host.Command("click ErrorPopUp/confirmBtn");
 		Assert.Contains("[messenger] to chat room 777 (): " + GameData.GetRankingString(), log.ToString());
 
+		host.Command("back");
+		Assert.Equal(0f, Time.timeScale);
+		host.Command("click ErrorPopUp/cancelBtn");
+		Assert.Equal(1f, Time.timeScale);
+
 		host.Command("click nomalGameBtn");
 		host.Command("click ErrorPopUp/confirmBtn");
 		Until(() => GameObject.Find("RankingUIMain/startBtn") != null && GameObject.Find("messageMenuBtn") != null);

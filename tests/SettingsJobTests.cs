@@ -194,6 +194,12 @@ public class SettingsJobTests
 		host.Command("click ErrorPopUp/confirmBtn");
 		Assert.Equal(GAME_STATE.TITLE, GameData.gameState);
 		Until(() => Shown("MainTitleBar"));
+
+		// An error that opens while the spinner waits outlasts the spinner's timeout.
+		LobbyMain.instance.errorPopUp.Waiting(0.5f, true);
+		LobbyMain.instance.errorPopUp.UpdateErrorMsg("LIFETICK", "level three", 3);
+		host.Wait(1f);
+		Assert.Equal("level three", Text("ErrorPopUp/errorText"));
 	}
 
 	[Fact]

@@ -56,7 +56,9 @@ public class ShopJobTests : IDisposable
 	{
 		LogIn(u => u.gold = 3);
 		int life = me.life;
+		Application.platform = RuntimePlatform.WindowsPlayer; // off a phone the shop keeps its own labels
 		host.Command("click RankingUIMain/heartSlot/buyHeartBtn");
+		Application.platform = RuntimePlatform.Android;
 		host.Command("click HeartShop/buyBtn_2");
 		host.Wait(1);
 		Assert.Equal("NOGOLD_TO_BUYHEART", Frames.Popup());

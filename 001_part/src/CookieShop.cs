@@ -52,9 +52,9 @@ public class CookieShop : MonoBehaviour {
 	
 	public void SetUI()
 	{
-		// Off a phone the list stays unset, so BuyCookie relies on SetUI having run on a phone.
-		if(!GameData.IsPhone()) return;
         itemPriceList = Shop.moneyPriceList;
+		// Off a phone the labels keep their placeholder texts.
+		if(!GameData.IsPhone()) return;
         hotSale.gameObject.SetActiveRecursively(false);
 		for(int i = 0 ; i < 5; i++)
 		{

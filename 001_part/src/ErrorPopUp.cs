@@ -338,6 +338,8 @@ public class ErrorPopUp : MonoBehaviour {
 								if(eventLink != string.Empty)
 								{
 									Application.OpenURL(eventLink);   
+									// Opened here, so the link step after the command switch skips it.
+									eventLink = string.Empty;
 								}
 								break;
 				
@@ -461,7 +463,8 @@ public class ErrorPopUp : MonoBehaviour {
 	void Cancel(GameObject go) {
 		switch(currentConfirmType) {
 			case CONFIRM_TYPE.QUIT:
-							// Undoes the pause and mute that UpdateConfirm set for QUIT.
+			case CONFIRM_TYPE.CHATTING_PLUS_QUIT:
+							// Undoes the pause and mute that UpdateConfirm set for both quit prompts.
 							Time.timeScale = 1.0f;
 							GameData.SoundOn();
 							break;
@@ -1019,7 +1022,7 @@ public class ErrorPopUp : MonoBehaviour {
 			loadingBird.SetActiveRecursively(true);
 		}
 	
-		StartCoroutine(Wait(timesec));
+		StartCoroutine("Wait", timesec);
 	}
 	
 	/// <summary>

@@ -36,11 +36,11 @@ public class HeartShop : MonoBehaviour {
 	}
 	
 	public void SetUI() {
+		itemPriceList = lormevex.Shop.lifePriceList;
+		
 		if(!GameData.IsPhone()) {
 			return;	
 		}
-		
-		itemPriceList = lormevex.Shop.lifePriceList;
 		
 		// Clears previous hot/sale marks before re-marking from the current list.
 		hotSale.gameObject.SetActiveRecursively(false);
@@ -70,7 +70,7 @@ public class HeartShop : MonoBehaviour {
 		// objects must keep names whose eighth character is a single digit 0-4.
 		buyItemNum = int.Parse(go.ToString().Substring(7,1));
 		
-		// itemPriceList is only filled by SetUI, so it must run before any buy click.
+		// itemPriceList is filled by SetUI, on every platform, before any buy click.
 		if(lormevex.GAME_DATA.gold < itemPriceList[buyItemNum].gold) {
 			lobbyMain.errorPopUp.UpdateConfirm(CONFIRM_TYPE.NOGOLD_TO_BUYHEART);
 		} else {

@@ -232,8 +232,16 @@ namespace UnityEngine
 		{
 			Coroutine co = new Coroutine();
 			co.stack.Push(routine);
-			string typeName = routine.GetType().Name;
-			co.methodName = typeName.StartsWith("<") ? typeName.Substring(1, typeName.IndexOf('>') - 1) : typeName;
+			coroutines.Add(co);
+			EngineHost.Step(co);
+			return co;
+		}
+		/// <summary>As in the engine, only a coroutine started by name can be stopped by name.</summary>
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			Coroutine co = new Coroutine();
+			co.methodName = methodName;
+			co.stack.Push((IEnumerator)GetType().GetMethod(methodName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(this, new object[] { value }));
 			coroutines.Add(co);
 			EngineHost.Step(co);
 			return co;
