@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -136,6 +137,24 @@ public class GameJobTests
 		Assert.True(block.transform.position.y > 736); // it drops in anew from above the board
 		host.Wait(1);
 		Assert.Equal(49, game.blockBoard.GetComponentsInChildren<BlockMain>(true).Length);
+	}
+
+	[Fact]
+	public void TheBombTimerPlacesNoBombOnCellsAFireBallLeftEmpty()
+	{
+		GameMain game = Play("0_itemBtn");
+		int[][] board = (int[][])Frames.Field(game, "blocksNum");
+		tk2dAnimatedSprite[][] blocks = (tk2dAnimatedSprite[][])Frames.Field(game, "blocks");
+		typeof(GameMain).GetField("isFireBallMode", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(game, true);
+		for (int i = 0; i < 7; i++)
+			for (int j = 0; j < 7; j++) { board[i][j] = -1; blocks[i][j] = null; } // cleared, the fire ball still flying
+		TextWriter stderr = Console.Error;
+		StringWriter log = new StringWriter();
+		Console.SetError(log);
+		try { host.Wait(3); } // the first bomb is due 2 s in
+		finally { Console.SetError(stderr); }
+		Assert.DoesNotContain("[error]", log.ToString());
+		Assert.False((bool)Frames.Field(game, "isSetBombItem"));
 	}
 
 	[Fact]

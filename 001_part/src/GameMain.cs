@@ -236,17 +236,17 @@ public class GameMain : MonoBehaviour
 		{
 			// Server options override the combo window, the fever no-touch time and the hint
 			// delay. float.Parse throws if a value is not a number.
-			comboDelayTime = float.Parse(lormevex.GAME_DATA.gameOptions["CMBDLY"]);
+			comboDelayTime = float.Parse(lormevex.GAME_DATA.gameOptions["CMBDLY"], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		
 		if(lormevex.GAME_DATA.gameOptions.ContainsKey("FVCMBDLY"))
 		{
-			feverModeDontTouchResetTime = float.Parse(lormevex.GAME_DATA.gameOptions["FVCMBDLY"]);
+			feverModeDontTouchResetTime = float.Parse(lormevex.GAME_DATA.gameOptions["FVCMBDLY"], System.Globalization.CultureInfo.InvariantCulture);
 		}
 		
 		if(lormevex.GAME_DATA.gameOptions.ContainsKey("HINTDLY"))
 		{
-			hintDelayTime = float.Parse(lormevex.GAME_DATA.gameOptions["HINTDLY"]);
+			hintDelayTime = float.Parse(lormevex.GAME_DATA.gameOptions["HINTDLY"], System.Globalization.CultureInfo.InvariantCulture);
 		}
 	}
 		
@@ -1357,7 +1357,7 @@ public class GameMain : MonoBehaviour
 			{
 				ArrayList sameBlocks = new ArrayList();
 				int blockNum = this.blocksNum[i][j];
-				if(blockNum < 10)
+				if(blockNum != -1 && blockNum < 10)
 				{
 					sameBlocks.Add(new Vector2(i, j));
 					
@@ -1584,7 +1584,7 @@ public class GameMain : MonoBehaviour
 			this.blocksNum[x][y] = 11;
 		}
 		
-		block.transform.position = new Vector3(block.transform.position.x, block.transform.position.y, block.transform.position.y + 100f);
+		block.transform.position = new Vector3(block.transform.position.x, block.transform.position.y, block.transform.position.z + 100f);
 		
 		
 		// The clear covers the whole row x and the whole column y through the tapped cell. The
@@ -2959,6 +2959,7 @@ public class GameMain : MonoBehaviour
 		
 		if(hasSameBlockCallCount > 40)
 		{
+			hasSameBlockCallCount = 0;
 			return;
 		}
 		
@@ -3423,9 +3424,9 @@ public class GameMain : MonoBehaviour
 				// These are percentages rounded down: repeated button taps over all button taps,
 				// repeated board positions over all board taps, and release-at-same-point events
 				// over all board taps.
-				countPerTach = (int)Mathf.Floor((float)GameData.sameTouchCount / (float)GameData.buttonTotalTouchCount * 100);
-				prevTouchPer = (int)Mathf.Floor((float)prevSameTouchCount / (float)totalTouchCount * 100);
-				autoTouch = (int)Mathf.Floor((float)autoTouchCount / (float)totalTouchCount * 100);
+				countPerTach = GameData.buttonTotalTouchCount > 0 ? (int)Mathf.Floor((float)GameData.sameTouchCount / (float)GameData.buttonTotalTouchCount * 100) : 0;
+				prevTouchPer = totalTouchCount > 0 ? (int)Mathf.Floor((float)prevSameTouchCount / (float)totalTouchCount * 100) : 0;
+				autoTouch = totalTouchCount > 0 ? (int)Mathf.Floor((float)autoTouchCount / (float)totalTouchCount * 100) : 0;
 			}
 			int _isOverTouch = isOverTouch ? 1 : 0;
 			int _isTimeLock = isTimeLock ? 1 : 0;

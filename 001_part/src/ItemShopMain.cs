@@ -139,11 +139,11 @@ public class ItemShopMain : MonoBehaviour {
 				rePurchaseSale[i].SetSale(sale);
 				
 				// Items marked in the shop price list are put into the first empty slot once per
-				// session; item 5 always goes to slot 3, the slot kept for it.
+				// session; item 5 always goes to slot 3, the slot kept for it, and no other item does.
 				if(!GameData.isApplyPrevPurchaseItem && sale > 0){
 					for(int k=0; k<4; k++){
 						int n = GameData.buyItemList[k];
-						if(n < 0){
+						if(n < 0 && (k < 3 || i == 5)){
 							if(i == 5) 
 								GameData.buyItemList[3] = i;
 							else 
@@ -237,6 +237,7 @@ public class ItemShopMain : MonoBehaviour {
 		if(GameData.IsPhone()){
 			if(lormevex.GAME_DATA.money - lormevex.Shop.itemPriceList[num+1].money < 0){
 				lobbyMain.errorPopUp.UpdateConfirm(CONFIRM_TYPE.NOCANDY);
+				return;
 			}
 		}
 

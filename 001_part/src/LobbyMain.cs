@@ -123,11 +123,11 @@ public class LobbyMain : MonoBehaviour {
 		UIEventListener.Get(messageMenuBtn).onClick = CheckMessage;
 		UIEventListener.Get(guestLogInBtn).onClick = CheckGuestGameCount;
 		
-		float bgmV = PlayerPrefs.GetFloat("BgmVolume");
-		float effectV = PlayerPrefs.GetFloat("EffectVolume");
+		float bgmV = GameConfig.GetBgmVolume();
+		float effectV = GameConfig.GetEffectVolume();
 		
-		// Any stored volume under 1, including the 0 returned for a missing key, turns the sound
-		// off, so a first launch starts muted until a volume of 1 or more is saved.
+		// Any stored volume under 1 turns the sound off. A missing key counts as full volume, so a
+		// first launch starts with the sound on.
 		if( bgmV < 1 ) {
 			GameData.isMusicOn = false;
 		}
@@ -197,10 +197,10 @@ public class LobbyMain : MonoBehaviour {
 				gameMain.PauseGame(null);
 				SoundManager.instance.Stop(gameMain.blockComboSound[17]);
 			}
-			else if( GameData.isOpenCuponUrl ) {
-				GameData.isOpenCuponUrl = false;
-				TryAutoLogIn();
-			}
+		}
+		else if( GameData.isOpenCuponUrl ) {
+			GameData.isOpenCuponUrl = false;
+			TryAutoLogIn();
 		}
 	}
 	
@@ -1390,11 +1390,10 @@ public class LobbyMain : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Compares versions as floats. A version such as "1.10" parses as 1.1 and compares below
-	/// "1.9".
+	/// Compares versions part by part, so "1.10" is newer than "1.9".
 	/// </summary>
 	bool CheckUpdateVersion() {
-		if( float.Parse(LormevexServer.instance.clientVer) < float.Parse(lormevex.GAME_DATA.rcmClientVer) ) {
+		if( new System.Version(LormevexServer.instance.clientVer) < new System.Version(lormevex.GAME_DATA.rcmClientVer) ) {
 			errorPopUp.UpdateConfirm(CONFIRM_TYPE.VERSION_ALERT);
 			
 			return true;

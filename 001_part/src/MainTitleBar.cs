@@ -69,8 +69,8 @@ public class MainTitleBar : MonoBehaviour {
 		newGold = lormevex.GAME_DATA.gold;
 		
 		// Fraction of the way through the current level, for example exp 150 between 100 and 200
-		// gives 0.5, shown as 50%. It divides by zero when endExp equals startExp.
-		float gaugeValue = (float)((float)(lormevex.GAME_DATA.exp - lormevex.GAME_DATA.startExp) / (float)(lormevex.GAME_DATA.endExp - lormevex.GAME_DATA.startExp));
+		// gives 0.5, shown as 50%. A level whose endExp equals its startExp counts as full.
+		float gaugeValue = lormevex.GAME_DATA.endExp == lormevex.GAME_DATA.startExp ? 1f : (float)((float)(lormevex.GAME_DATA.exp - lormevex.GAME_DATA.startExp) / (float)(lormevex.GAME_DATA.endExp - lormevex.GAME_DATA.startExp));
 		
 		if (lormevex.GAME_DATA.exp == lormevex.GAME_DATA.endExp) {
 			levelRatio.text = "100%";
@@ -133,9 +133,8 @@ public class MainTitleBar : MonoBehaviour {
 		if(newGold - oldGold < 0){
 			scale = -1;
 		}
-		// Also true for every drop in gold, so any decrease, and any rise under 100, moves 5 per
-		// frame.
-		if(goldIncreaseStep < 10){
+		// Any change under 100, up or down, moves 5 per frame.
+		if(goldIncreaseStep * scale < 10){
 			goldIncreaseStep = 5 * scale;
 		}
 		SoundManager.instance.Play(lobbyMain.uiSound[3]);

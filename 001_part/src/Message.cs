@@ -84,6 +84,7 @@ public class Message : MonoBehaviour {
 		List<lormevex.MsgData> list = lormevex.GAME_DATA.messageList;
 		
 		if(list.Count <= 0){
+			receiveAllHeartBtn.gameObject.SetActiveRecursively(false);
 			return;
 		}
 		

@@ -72,6 +72,7 @@ public class ResultGrid : MonoBehaviour {
 			
 			this.playText.text = string.Format( missionString[1],  progress);
 			this.nickNameText.text = friendInfo.f_Nick + missionString[3];
+			nick = friendInfo.f_Nick;
 
 			if(cg.getReqTime()<0){
 				this.requestBtn.SetActiveRecursively(true);
@@ -115,7 +116,7 @@ public class ResultGrid : MonoBehaviour {
 			TimeSpan t = TimeSpan.FromSeconds(cg.getExpTime());
 			string s = string.Empty;
 
-			if( t.TotalDays>0 ){
+			if( t.TotalHours>=1 ){
 				s = string.Format( dateString[0], (int)t.TotalHours, t.Minutes );
 			}else{
 				s = string.Format( dateString[1], t.Minutes, t.Seconds );
@@ -136,7 +137,7 @@ public class ResultGrid : MonoBehaviour {
 			TimeSpan t = TimeSpan.FromSeconds(cg.getExpTime());
 			string s = string.Empty;
 			
-			if( t.TotalHours>0 ){
+			if( t.TotalHours>=1 ){
 				s = string.Format( dateString[0], (int)t.TotalHours, t.Minutes );
 			}else{
 				s = string.Format( dateString[1], t.Minutes, t.Seconds );
@@ -166,7 +167,7 @@ public class ResultGrid : MonoBehaviour {
 
 	
 	public void RequestCall( GameObject go ) {
-		// nick is set only on the helper branch of setData.
+		// nick is the friend's, set by setData.
 		GameData.cheerNick = nick;
 		GameData.cheerId = cg.gameID;
 		LobbyMain.instance.errorPopUp.UpdateConfirm( CONFIRM_TYPE.CHEER );}

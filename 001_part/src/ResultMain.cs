@@ -34,14 +34,15 @@ public class ResultMain : MonoBehaviour {
     }
 
 	void ClosePopUp(GameObject go){
-		// Stops the looping alpha blink on the best-score sprite before leaving the board.
-		iTween.Stop(bestScore.gameObject);
+		// Stops the looping alpha blink of the best-score sprite, which runs on this object, before
+		// leaving the board.
+		iTween.Stop(this.gameObject);
 		GameData.isGotoRankingWhenResultClose = true;
 		CheckLevelUp();
 	}
 	
 	void StartBtnCheck(GameObject go){
-		iTween.Stop(bestScore.gameObject);
+		iTween.Stop(this.gameObject);
 		GameData.isGotoRankingWhenResultClose = false;
 		CheckLevelUp();
 	}

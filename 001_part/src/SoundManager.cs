@@ -134,6 +134,7 @@ public class SoundManager : MonoBehaviour
 
 		audio.tag = "VolumeEFFECT";
 		audio.volume = GameConfig.GetEffectVolume();
+		audio.loop = false;
 		audio.Play();
 		return true;
 	}
@@ -149,11 +150,8 @@ public class SoundManager : MonoBehaviour
 		
 		if (audio.isPlaying) Stop (audioSource);
 	
-		// loop is set before the volume check and is never cleared here, so it stays on for later
-		// plays.
-		if( bLoop ) {
-			audio.loop = true;
-		}
+		// loop is set before the volume check, and a play without it clears it.
+		audio.loop = bLoop;
 	
 		// effectvolume < 1 
 		if( GameConfig.GetEffectVolume() < 1)

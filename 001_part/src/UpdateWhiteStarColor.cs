@@ -45,7 +45,7 @@ public class UpdateWhiteStarColor : MonoBehaviour {
 		
 	    a+=Time.deltaTime*dir;
 		
-		if(originX-transform.position.x < sideMoveWidth){
+		if(originX-transform.position.x > sideMoveWidth){
 			transform.position = new Vector3(originX,transform.position.y,transform.position.z);
 			sideMoveSpeed =sideMoveSpeed*-1;
 		}

@@ -126,9 +126,9 @@ public class WithFriend : MonoBehaviour {
 				gold.gameObject.SetActiveRecursively(false);
 				heart.gameObject.SetActiveRecursively(true);
 			}
-			// Empty message depends on the unfiltered list, so a list holding only status 0 games
-			// shows neither rows nor the message.
-			if (coGameList.Count <= 0) {
+			// The empty message takes the grid's filter, so a list holding only status 0 games
+			// shows it.
+			if (!coGameList.Exists(cg => cg.status != 0)) {
 				noResultText.gameObject.SetActiveRecursively(true);
 			} else {
 				noResultText.gameObject.SetActiveRecursively(false);

@@ -546,7 +546,7 @@ public class WithFriendResult : MonoBehaviour {
 		isResult = false;
 		// isStartTimer was set to false just above, so the clock shows the stored remaining time
 		// without counting down until ReadyComplete.
-		remainTime.text = GameData.withPlayResultTime.ToString();
+		remainTime.text = ((int)GameData.withPlayResultTime).ToString();
 		woodSlider.sliderValue = 1f;
 		destScoreBoard.transform.localPosition = new Vector3( destScoreBoard.transform.localPosition.x, destBoardStartY, destScoreBoard.transform.localPosition.z );
 		destCandyBoard.transform.localPosition = new Vector3( destCandyBoard.transform.localPosition.x, destBoardStartY, destCandyBoard.transform.localPosition.z );
