@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -41,6 +42,25 @@ public class ClientFixture : IDisposable
 		RunUntil("INIT");
 		return gameServer.users["10000000000000000"];
 	}
+
+	/// <summary>Answers the next request with one fixed body, and points the client's game URL at itself.</summary>
+	protected string Answer(string body)
+	{
+		HttpListener fake = new HttpListener();
+		int port = new System.Random().Next(20000, 60000);
+		fake.Prefixes.Add("http://127.0.0.1:" + port + "/");
+		fake.Start();
+		new Thread(() =>
+		{
+			HttpListenerContext ctx = fake.GetContext();
+			byte[] bytes = Encoding.UTF8.GetBytes(body);
+			ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+			ctx.Response.Close();
+			fake.Close();
+		}) { IsBackground = true }.Start();
+		typeof(LormevexServer).GetField("gameServerURL", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(client, "http://127.0.0.1:" + port + "/game.php");
+		return body;
+	}
 }
 
 public class LoginChainTests : ClientFixture
@@ -70,23 +90,30 @@ public class LoginChainTests : ClientFixture
 		Assert.Equal(lormevex.PlayResult.FINALSCORE, me.weekScore);
 	}
 
-	/// <summary>Answers every request with one fixed body, and points the client's game URL at itself.</summary>
-	string Answer(string body)
+	[Fact]
+	public void AutoLoginWhoseProfileRequestFailsWithNothingKeptEndsAsAFailedCheckAndALaterAutoLoginLogsIn()
 	{
-		HttpListener fake = new HttpListener();
-		int port = new System.Random().Next(20000, 60000);
-		fake.Prefixes.Add("http://127.0.0.1:" + port + "/");
-		fake.Start();
-		new Thread(() =>
-		{
-			HttpListenerContext ctx = fake.GetContext();
-			byte[] bytes = Encoding.UTF8.GetBytes(body);
-			ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
-			ctx.Response.Close();
-			fake.Close();
-		}) { IsBackground = true }.Start();
-		typeof(LormevexServer).GetField("gameServerURL", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(client, "http://127.0.0.1:" + port + "/game.php");
-		return body;
+		PandoraManager.instance.kakaoLogin();
+		EngineHost.Frame();
+		client.AutoLogin();
+		PandoraManager.instance.kakaoLogout(); // the messenger signs out before it answers the profile request
+		RunUntil("kakao_loginCekck error 0 level 0");
+		Assert.Equal(new[] { "kakao_login", "kakao_loginCekck error 0 level 0" }, log.ToArray());
+		PandoraManager.instance.kakaoLogin();
+		EngineHost.Frame();
+		client.AutoLogin();
+		RunUntil("INIT");
+	}
+
+	[Fact]
+	public void InviteWhoseReplyHasNoRewardsCompletesWithNone()
+	{
+		Login();
+		Answer("K063=1&K064=&K012=5&K013=0&K016=100&K062=DEFAULT");
+		client.inviteFriend("10000000000000001");
+		RunUntil("INVITEFRIEND");
+		Assert.Equal(1, lormevex.GAME_DATA.invitedCount);
+		Assert.Empty(lormevex.GAME_DATA.invitedReward);
 	}
 
 	[Fact]
@@ -166,6 +193,35 @@ public class ServerCommandTests : ClientFixture
 		client.unregister();
 		RunUntil("REMOVEDATA");
 		Assert.False(gameServer.users.ContainsKey(me.id));
+	}
+
+	[Fact]
+	public void ACommandWithNoReplyTimesOutAtTheConfiguredTime()
+	{
+		TcpListener silent = new TcpListener(IPAddress.Loopback, 0); // takes the request and never answers
+		silent.Start();
+		typeof(LormevexServer).GetField("gameServerURL", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(client, "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/game.php");
+		float start = Time.time;
+		client.sendAgree();
+		for (int i = 0; i < 11 * 60 && log.Count == 0; i++) EngineHost.Frame();
+		silent.Stop();
+		Assert.Equal(new[] { "AGREE error 10001 level 4" }, log.ToArray());
+		Assert.InRange(Time.time - start, 10f, 11f);
+	}
+
+	[Fact]
+	public void RepliesWithATrailingSeparatorAreRead()
+	{
+		lormevex.GAME_DATA.isAgreed = false;
+		Answer("K073=Y&");
+		client.sendAgree();
+		RunUntil("AGREE");
+		Assert.True(lormevex.GAME_DATA.isAgreed);
+		lormevex.GAME_DATA.life = 0;
+		Answer("K012=4&K013=0&");
+		client.checkLifeTick();
+		RunUntil("LIFETICK");
+		Assert.Equal(4, lormevex.GAME_DATA.life);
 	}
 
 	[Fact]

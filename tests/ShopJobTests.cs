@@ -103,10 +103,18 @@ public class ShopJobTests : IDisposable
 		Assert.Equal(gold, me.gold);
 
 		host.Command("click confirmBtn");
+		string receipt = null;
+		PandoraManager.instance.onPurchaseAuth += (kind, signedData, signature) => receipt = signedData + "|" + signature + "|";
 		AndroidActivityStub.AnswerPaidForTest();
 		host.Command("click GoldShop/buyBtn_1");
 		host.Command("click confirmBtn");
 		Until(() => Frames.Popup() == "BUYGOLD_COMPLETE" && Frames.Text("MainTitleBar/goldText") == (gold + Shop.goldPriceList[1].gold).ToString());
+		Assert.Equal(gold + Shop.goldPriceList[1].gold, me.gold);
+
+		// The same receipt again, as one kept after a lost reply is sent: its one order is already paid.
+		host.Command("click confirmBtn");
+		LormevexServer.instance.purchaseCheck(receipt);
+		Until(() => Frames.Popup() == ErrorMsgString.msgDic[5007].msg);
 		Assert.Equal(gold + Shop.goldPriceList[1].gold, me.gold);
 	}
 

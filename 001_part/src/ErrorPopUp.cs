@@ -625,7 +625,10 @@ public class ErrorPopUp : MonoBehaviour {
 								SetBoth();
 								break;
 			case CONFIRM_TYPE.EVENT_INVITE:
-								errorText.text = string.Format(commandString[(int)confirmType], lormevex.GAME_DATA.invitedCount.ToString(), lormevex.GAME_DATA.invitedReward["MONEY"]);
+								// An invite the server gives no reward for shows 0.
+								int inviteReward;
+								lormevex.GAME_DATA.invitedReward.TryGetValue("MONEY", out inviteReward);
+								errorText.text = string.Format(commandString[(int)confirmType], lormevex.GAME_DATA.invitedCount.ToString(), inviteReward);
 								break;
 			
 			case CONFIRM_TYPE.SERVERCHECK_ALERT:

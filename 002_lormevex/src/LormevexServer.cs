@@ -243,6 +243,11 @@ public class LormevexServer : MonoBehaviour {
                     }
                     severComplete(cmd);
                 }
+                else
+                {
+                    // With no order paid, the purchase ends as not completed.
+                    ServerError(cmd, 5007);
+                }
 
                 // K504 entries look like "orderId:reason"; only the part before ':' is used.
                 // Failed orders are confirmed to the store as well, so the store does not
@@ -1132,9 +1137,8 @@ public class LormevexServer : MonoBehaviour {
             {
                 lormevex.GAME_DATA.invitedReward.Clear();
                 lormevex.GAME_DATA.invitedCount = int.Parse(data["K063"]);
-                // K064 is "key:count" pairs separated by commas. An empty value produces one entry
-                // "" with no ':' and throws on dataArr[1].
-                string[] temArr = data["K064"].Split(',');
+                // K064 is "key:count" pairs separated by commas. An empty value means no rewards.
+                string[] temArr = data["K064"].Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
 
                 foreach (string str in temArr)
                 {
@@ -2140,8 +2144,12 @@ public class LormevexServer : MonoBehaviour {
         foreach (string val in temArr)
         {
             string[] datas = val.Split('=');
-            // Each pair needs an '='. A repeated key throws, and anything after a second '=' in a
-            // value is dropped.
+            // An item without '=' (such as the empty one after a trailing '&') is skipped. A
+            // repeated key throws, and anything after a second '=' in a value is dropped.
+            if (datas.Length < 2)
+            {
+                continue;
+            }
             dic.Add(datas[0], datas[1]);
         }
         return dic;
@@ -2532,6 +2540,16 @@ public class LormevexServer : MonoBehaviour {
                 if (onServerReqError != null)
                     onServerReqError("kakao_loginCekck", "false", 0, 0);
                 break;
+            case PandoraManager.KakaoRequest.MYINFO:
+            case PandoraManager.KakaoRequest.FRIENDLIST:
+                // While a cached copy exists, Update answers with it in time. Without one, the
+                // failed request ends the login as a failed login check does.
+                if (!isCheckKakaoTimeout || lastReq != req || PlayerPrefs.HasKey(req == PandoraManager.KakaoRequest.MYINFO ? "kakaoMyinfo" : "kakaoFreinds"))
+                {
+                    break;
+                }
+                isCheckKakaoTimeout = false;
+                goto case PandoraManager.KakaoRequest.LOGINCHECK;
         }
     }
     #endregion

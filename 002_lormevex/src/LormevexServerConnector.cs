@@ -150,7 +150,7 @@ public class LormevexServerConnecter :  MonoBehaviour
 		state = CONNECTER_STATE.BUSY;
 		
 		while (!www.isDone && www.error == null && temTimer < reqObj.timeOut) { 
-			temTimer += Time.deltaTime;
+			temTimer += 0.3f;
 			yield return new WaitForSeconds (0.3f);
 		}
 		
@@ -158,12 +158,12 @@ public class LormevexServerConnecter :  MonoBehaviour
 		if (temTimer >= reqObj.timeOut) {
 			lormevex.GUIDebug.Log ("TIMEOUT");
 			www.Dispose ();
-			// retryN counts total attempts. With retryN 3, the first timeout requeues the request
-			// at 2, and the second timeout reports 10001 at 1.
+			// retryN counts total attempts. With retryN 3, the first two timeouts requeue the request
+			// at 2 and 1, and the third timeout reports 10001 at 0.
 			reqObj.retryN--;
 			
 			//--RetryCount
-			if (reqObj.retryN > 1) {
+			if (reqObj.retryN > 0) {
 				lormevex.GUIDebug.Log ("TIMEOUT_Retry");
 				// Inserted at the head so a retried request runs before anything queued after it.
 				requestList.Insert (0, reqObj);
@@ -177,11 +177,13 @@ public class LormevexServerConnecter :  MonoBehaviour
 		else if (www.error != null) { 
 			ServerError (reqObj.cmd, 10001);
 			lormevex.GUIDebug.Log (www.error);
+			www.Dispose ();
 		}
 			//--Done!!!
 		else if (www.isDone) {
 			lormevex.GUIDebug.Log ("DONE");			
 			Dictionary<string, string> data = dataParser (www.text);				
+			www.Dispose ();
 
 			// The sequence advances only on a parsed reply that has no ERRCODE key, so error
 			// replies reuse the same number.
@@ -252,8 +254,9 @@ public class LormevexServerConnecter :  MonoBehaviour
 	}
 
 	/// <summary>
-	/// Parses a "key=value&amp;key=value" body. An item without '=' throws, a repeated key throws,
-	/// and anything after a second '=' in an item is dropped.
+	/// Parses a "key=value&amp;key=value" body. An item without '=' (such as the empty one after a
+	/// trailing '&amp;') is skipped, a repeated key throws, and anything after a second '=' in an item
+	/// is dropped.
 	/// </summary>
 	Dictionary<string, string> dataParser (string dataStr)
 	{
@@ -267,6 +270,9 @@ public class LormevexServerConnecter :  MonoBehaviour
 		string[] dataSplit = dataStr.Split ('&');
 		foreach (string item in dataSplit) {
 			string[] itemSplit = item.Split ('=');
+			if (itemSplit.Length < 2) {
+				continue;
+			}
 			_parseData.Add (itemSplit [0], itemSplit [1]);
 		}
 		

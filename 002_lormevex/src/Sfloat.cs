@@ -9,7 +9,7 @@ using UnityEngine;
 		public Sfloat(float v)
 		{
 			
-			_value = SecurityData.DESEncrypt(v.ToString(), ref sum);
+			_value = SecurityData.DESEncrypt(v.ToString("R"), ref sum);
 
 		}
 		
