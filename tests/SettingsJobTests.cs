@@ -231,7 +231,7 @@ public class SettingsJobTests
 	}
 
 	[Fact]
-	public void TheScenesEffectsRunAndFriendsPicturesLoadOnce()
+	public void TheScenesEffectsRunAndFriendsPicturesLoadOnceAndStay()
 	{
 		HttpListener pictures = new HttpListener();
 		System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
@@ -241,11 +241,22 @@ public class SettingsJobTests
 		pictures.Prefixes.Add("http://127.0.0.1:" + port + "/");
 		pictures.Start();
 		int served = 0;
+		ManualResetEventSlim slow = new ManualResetEventSlim();
 		new Thread(() =>
 		{
 			byte[] png = new byte[33];
 			new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10, 0, 0, 0, 13, (byte)'I', (byte)'H', (byte)'D', (byte)'R', 0, 0, 0, 110, 0, 0, 0, 110 }.CopyTo(png, 0);
-			try { while (true) { HttpListenerContext c = pictures.GetContext(); served++; c.Response.OutputStream.Write(png, 0, png.Length); c.Response.Close(); } }
+			try
+			{
+				while (true)
+				{
+					HttpListenerContext c = pictures.GetContext();
+					served++;
+					if (c.Request.Url.AbsolutePath == "/slow.png") slow.Wait(); // answered once the test lets it
+					c.Response.OutputStream.Write(png, 0, png.Length);
+					c.Response.Close();
+				}
+			}
 			catch (Exception) { }
 		}) { IsBackground = true }.Start();
 		Start();
@@ -270,9 +281,41 @@ public class SettingsJobTests
 			foreach (FriendRankingGrid row in GameObject.Find("RankingUIMain/rankingUIGrid").GetComponentsInChildren<FriendRankingGrid>(true))
 			{
 				UITexture face = row.faceTexture.GetComponent<UITexture>();
-				if (row.uid == "10000000000000001" || row.uid == "10000000000000002") Assert.True(face.enabled && face.material.mainTexture.width == 110);
+				if (row.uid == "10000000000000001" || row.uid == "10000000000000002")
+				{
+					Assert.True(face.enabled && face.material.mainTexture.width == 110);
+					Assert.Same(PhotoPool.instance.getTexture(url), face.material.mainTexture); // one texture, the pool's
+				}
 				if (row.uid == "10000000000000007") Assert.False(face.enabled);
 			}
+
+			// The ranking shown again and the co-op screen shown for two games take the pooled picture, which stays.
+			LobbyMain.instance.rankingUIMain.SetUI();
+			lormevex.GAME_DATA.localUser.image_url = url;
+			Click("withFriendBtn");
+			Click("WithFriend/resultUIGrid/rowPrefab/helpBtn");
+			Click("WithFriendResult/startBtn");
+			Click("withFriendBtn");
+			Click("WithFriend/startBtn");
+			Click("ErrorPopUp/confirmBtn");
+			Until(() => Shown("WithFriendResult/startBtn"));
+			UITexture mine = LobbyMain.instance.withFriendResult.myPhoto.GetComponent<UITexture>();
+			Assert.True(mine.enabled && mine.material.mainTexture != null);
+			Assert.Same(PhotoPool.instance.getTexture(url), mine.material.mainTexture);
+			Assert.Equal(1, served);
+
+			// A message row taken away while its picture loads lets the next row's picture load.
+			string next = "http://127.0.0.1:" + port + "/f04.png";
+			lormevex.GAME_DATA.appFriendDic["10000000000000003"].image_url = "http://127.0.0.1:" + port + "/slow.png";
+			lormevex.GAME_DATA.appFriendDic["10000000000000004"].image_url = next;
+			Server.users[Me].msgs.Add(new GameServerStub.Msg { code = "LIFE:10000000000000004:98", reward = "LIFE:1" });
+			Click("messageMenuBtn");
+			Until(() => served == 2);
+			Click("Message/uiGrid/messageGrid/receiveHeartBtn");
+			Assert.DoesNotContain(GameObject.Find("Message/uiGrid").GetComponentsInChildren<MessageGrid>(true), g => g.orgMsg.Contains("10000000000000003"));
+			slow.Set();
+			Until(() => PhotoPool.instance.getTexture(next) != null);
+			Assert.Equal(3, served);
 		}
 		finally
 		{

@@ -52,10 +52,11 @@ public class EventImageDownLoader : MonoBehaviour {
 		WWW www = new WWW(url);
 		yield return www;
 
-		// Results 30 px wide or narrower are ignored and leave the UITexture as it was.
-		if( www.texture != null && www.texture.width > 30 )
+		// Results 30 px wide or narrower are ignored and leave the UITexture as it was. Each read of
+		// www.texture makes a new texture, so it is read once.
+		mTex = www.texture;
+		if( mTex != null && mTex.width > 30 )
 		{
-			mTex = www.texture;
 			// Only images wider than 100 px get the material and a resize. Widths from 31 to 100
 			// only re-enable the UITexture.
 			if( mTex != null && mTex.width > 100 )
@@ -63,25 +64,25 @@ public class EventImageDownLoader : MonoBehaviour {
 				mMat.mainTexture = mTex;
 				if (www.isDone)
 				{
-					height = www.texture.height;
+					height = mTex.height;
 					enabled = true;
 					ut.material = mMat;
 					
 					if( size == 0 ) {
 						// The scale is the image's pixel size, so a 640x200 image is drawn 640 by
 						// 200 units.
-						transform.localScale = new Vector3( www.texture.width, www.texture.height, 1 );
+						transform.localScale = new Vector3( mTex.width, mTex.height, 1 );
 					} else {
-						transform.localScale = new Vector3( www.texture.width, www.texture.height, 1 );
+						transform.localScale = new Vector3( mTex.width, mTex.height, 1 );
 					}
 				}
 			}
 			
 			ut.enabled = true;
-			
-			// unload the www stuff
-			www.Dispose();
 		}
+		
+		// unload the www stuff
+		www.Dispose();
 	}
 	
 	public void RemoveImage() {

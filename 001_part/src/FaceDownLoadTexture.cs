@@ -15,6 +15,7 @@ public class FaceDownLoadTexture : MonoBehaviour {
 	public float size;
 	
 	private Texture2D mTex;
+	private bool isDownLoad;
 	private UITexture _ut;
 	private UITexture ut { get {
 			if (_ut == null) {
@@ -52,9 +53,6 @@ public class FaceDownLoadTexture : MonoBehaviour {
 	}
 	
 	public void ready() {
-		if( ut.material != null) {
-			DestroyImmediate(ut.material.mainTexture);
-		}
 		ut.enabled = false;
 		if( PhotoPool.instance.getTexture(url) != null )
 		{
@@ -142,7 +140,7 @@ public class FaceDownLoadTexture : MonoBehaviour {
 	
 	public System.Collections.IEnumerator _doDownLoad() 
 	{
-		isStackDownload = true;
+		isStackDownload = isDownLoad = true;
 		
 		WWW www = new WWW(url);
 		yield return www;
@@ -150,15 +148,18 @@ public class FaceDownLoadTexture : MonoBehaviour {
 		// The url changed while the fetch ran. The result is discarded and the new url is
 		// requeued. The flag is cleared first so addStack's nextDown can start it.
 		if( www.url != url ) {
-			isStackDownload = false;
+			www.Dispose();
+			isStackDownload = isDownLoad = false;
 			addStack();
 		} else {
-			if( www.texture != null && www.texture.width > 30 )
+			// Each read of www.texture makes a new texture, so it is read once. A kept texture belongs
+			// to the pool, which faces share, so no face destroys it.
+			mTex = www.texture;
+			if( mTex != null && mTex.width > 30 )
 			{
-				mTex = www.texture;
 				// The texture is cached before the width check, so other faces with the same url
 				// can reuse it.
-				PhotoPool.instance.setTexture(url, www.texture);
+				PhotoPool.instance.setTexture(url, mTex);
 				if( mTex != null && mTex.width > 100 )
 				{
 					mMat.mainTexture = mTex;
@@ -179,13 +180,31 @@ public class FaceDownLoadTexture : MonoBehaviour {
 				// unload the www stuff
 				www.Dispose();
 				
-				isStackDownload = false;
+				isStackDownload = isDownLoad = false;
 				nextDown();
 			} else {
+				DestroyImmediate( mTex );
+				www.Dispose();
 				// The flag must be cleared on every path, or the whole queue stalls.
-				isStackDownload = false;
+				isStackDownload = isDownLoad = false;
 				nextDown();
 			}
+		}
+	}
+	
+	// Deactivating the face stops its download coroutine. The queue is freed then, and the face queues
+	// its url again when enabled, or passes the turn on when destroyed.
+	private void OnDisable()
+	{
+		if( isDownLoad )
+			isStackDownload = false;
+	}
+	
+	private void OnEnable()
+	{
+		if( isDownLoad ) {
+			isDownLoad = false;
+			addStack();
 		}
 	}
 	
@@ -193,7 +212,9 @@ public class FaceDownLoadTexture : MonoBehaviour {
 	{
 		if( mMat != null )
 			DestroyImmediate( mMat );
-		if( mTex != null )
-			DestroyImmediate( mTex );
+		if( isDownLoad ) {
+			downloadStack.Remove(this);
+			nextDown();
+		}
 	}
 }

@@ -1,5 +1,6 @@
 // Engine stand-in (not the engine): WWW and WWWForm doing real HTTP (GET, or POST of the form) in the
-// background; the game polls isDone and error each frame.
+// background; the game polls isDone and error each frame. Each read of texture makes a new texture, as the
+// engine's does.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -22,7 +23,6 @@ namespace UnityEngine
 		volatile bool done;
 		volatile string mError;
 		byte[] bytes;
-		Texture2D mTexture;
 
 		public readonly string url;
 		public WWW(string url) : this(url, null) { }
@@ -52,8 +52,9 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (mTexture == null) { mTexture = new Texture2D(2, 2); if (done) mTexture.LoadImage(bytes); }
-				return mTexture;
+				Texture2D t = new Texture2D(2, 2);
+				if (done) t.LoadImage(bytes);
+				return t;
 			}
 		}
 		public void Dispose() { cancel.Cancel(); }
