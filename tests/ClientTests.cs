@@ -58,8 +58,14 @@ public class ClientFixture : IDisposable
 			ctx.Response.Close();
 			fake.Close();
 		}) { IsBackground = true }.Start();
-		typeof(LormevexServer).GetField("gameServerURL", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(client, "http://127.0.0.1:" + port + "/game.php");
+		PointAt(port);
 		return body;
+	}
+
+	/// <summary>Points the client's game URL at a port of this machine.</summary>
+	protected void PointAt(int port)
+	{
+		typeof(LormevexServer).GetField("gameServerURL", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(client, "http://127.0.0.1:" + port + "/game.php");
 	}
 }
 
@@ -200,7 +206,7 @@ public class ServerCommandTests : ClientFixture
 	{
 		TcpListener silent = new TcpListener(IPAddress.Loopback, 0); // takes the request and never answers
 		silent.Start();
-		typeof(LormevexServer).GetField("gameServerURL", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(client, "http://127.0.0.1:" + ((IPEndPoint)silent.LocalEndpoint).Port + "/game.php");
+		PointAt(((IPEndPoint)silent.LocalEndpoint).Port);
 		float start = Time.time;
 		client.sendAgree();
 		for (int i = 0; i < 11 * 60 && log.Count == 0; i++) EngineHost.Frame();

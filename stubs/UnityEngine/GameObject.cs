@@ -239,11 +239,8 @@ namespace UnityEngine
 		/// <summary>As in the engine, only a coroutine started by name can be stopped by name.</summary>
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
-			Coroutine co = new Coroutine();
+			Coroutine co = StartCoroutine((IEnumerator)EngineHost.FindMethod(GetType(), methodName, 1).Invoke(this, new object[] { value }));
 			co.methodName = methodName;
-			co.stack.Push((IEnumerator)GetType().GetMethod(methodName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Invoke(this, new object[] { value }));
-			coroutines.Add(co);
-			EngineHost.Step(co);
 			return co;
 		}
 		public void StopCoroutine(string methodName)
