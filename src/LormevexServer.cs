@@ -746,8 +746,7 @@ public class LormevexServer : MonoBehaviour {
             }
             else
             {
-                string flist = data["K034"];
-                updateInvitedFriendList(flist);
+                updateInvitedFriendList(data["K034"]);
 
                 severComplete(cmd);
             }
@@ -990,8 +989,7 @@ public class LormevexServer : MonoBehaviour {
 
                 lormevex.GAME_DATA.msgCount = int.Parse(data["K060"]);
 
-                string flist = data["K050"];
-                updateFriendList(flist);
+                updateFriendList(data["K050"]);
 
                 if (data.ContainsKey("K003"))
                 {
@@ -1575,8 +1573,7 @@ public class LormevexServer : MonoBehaviour {
         form.AddField("K902", eventData);
         // The event hash covers "*userID*_*accesstoken*_*code*_*data*", and the server checks it
         // against K023.
-        string sCode = SecurityData.SHAstring("*" + userID + "*_*" + accesstoken + "*_*" + eventCode + "*_*" + eventData + "*");
-        form.AddField("K023", sCode);
+        form.AddField("K023", SecurityData.SHAstring("*" + userID + "*_*" + accesstoken + "*_*" + eventCode + "*_*" + eventData + "*"));
         WWW www = new WWW(gameServerURL, form);
 
         float temTimer = 0;
@@ -1915,27 +1912,27 @@ public class LormevexServer : MonoBehaviour {
             item.amount = 1;
             foreach (string ss in datas)
             {
-                string[] data2 = ss.Split(':');
+                string[] keyValue = ss.Split(':');
 
-                switch (data2[0])
+                switch (keyValue[0])
                 {
                     case "I":
-                        item.name = data2[1];
+                        item.name = keyValue[1];
                         break;
                     case "M":
-                        item.money = int.Parse(data2[1]);
+                        item.money = int.Parse(keyValue[1]);
                         break;
                     case "G":
-                        item.gold = int.Parse(data2[1]);
+                        item.gold = int.Parse(keyValue[1]);
                         break;
                     case "ICON":
-                        item.icon = data2[1];
+                        item.icon = keyValue[1];
                         break;
                     case "DC":
-                        item.dc = data2[1];
+                        item.dc = keyValue[1];
                         break;
                     case "U":
-                        item.use = int.Parse(data2[1]);
+                        item.use = int.Parse(keyValue[1]);
                         break;
                 }
             }
@@ -1953,26 +1950,26 @@ public class LormevexServer : MonoBehaviour {
             lormevex.ItemPrice item = new lormevex.ItemPrice();
             foreach (string ss in datas)
             {
-                string[] data2 = ss.Split(':');
+                string[] keyValue = ss.Split(':');
 
-                switch (data2[0])
+                switch (keyValue[0])
                 {
                     case "L":
                         // The name is derived from the amount, so "L:5" is listed as "LIFE_5".
-                        item.amount = int.Parse(data2[1]);
-                        item.name = "LIFE_" + data2[1];
+                        item.amount = int.Parse(keyValue[1]);
+                        item.name = "LIFE_" + keyValue[1];
                         break;
                     case "M":
-                        item.money = int.Parse(data2[1]);
+                        item.money = int.Parse(keyValue[1]);
                         break;
                     case "G":
-                        item.gold = int.Parse(data2[1]);
+                        item.gold = int.Parse(keyValue[1]);
                         break;
                     case "ICON":
-                        item.icon = data2[1];
+                        item.icon = keyValue[1];
                         break;
                     case "DC":
-                        item.dc = data2[1];
+                        item.dc = keyValue[1];
                         break;
                 }
             }
@@ -1990,21 +1987,21 @@ public class LormevexServer : MonoBehaviour {
             lormevex.ItemPrice item = new lormevex.ItemPrice();
             foreach (string ss in datas)
             {
-                string[] data2 = ss.Split(':');
+                string[] keyValue = ss.Split(':');
 
-                switch (data2[0])
+                switch (keyValue[0])
                 {
                     case "P":
-                        item.name = data2[1];
+                        item.name = keyValue[1];
                         break;
                     case "G":
-                        item.gold = int.Parse(data2[1]);
+                        item.gold = int.Parse(keyValue[1]);
                         break;
                     case "ICON":
-                        item.icon = data2[1];
+                        item.icon = keyValue[1];
                         break;
                     case "DC":
-                        item.dc = data2[1];
+                        item.dc = keyValue[1];
                         break;
                 }
             }
@@ -2023,23 +2020,23 @@ public class LormevexServer : MonoBehaviour {
             lormevex.ItemPrice item = new lormevex.ItemPrice();
             foreach (string ss in datas)
             {
-                string[] data2 = ss.Split(':');
+                string[] keyValue = ss.Split(':');
 
-                switch (data2[0])
+                switch (keyValue[0])
                 {
                     case "C":
-                        item.amount = int.Parse(data2[1]);
+                        item.amount = int.Parse(keyValue[1]);
                         // "C:100" becomes an item named "COIN_100" with amount 100.
-                        item.name = "COIN_" + data2[1];
+                        item.name = "COIN_" + keyValue[1];
                         break;
                     case "G":
-                        item.gold = int.Parse(data2[1]);
+                        item.gold = int.Parse(keyValue[1]);
                         break;
                     case "ICON":
-                        item.icon = data2[1];
+                        item.icon = keyValue[1];
                         break;
                     case "DC":
-                        item.dc = data2[1];
+                        item.dc = keyValue[1];
                         break;
                 }
             }
@@ -2053,9 +2050,7 @@ public class LormevexServer : MonoBehaviour {
 
         // The option string is signed together with the level and the accesstoken. On a mismatch
         // gameOptions stays cleared and an INIT error is raised, even when called from FINISH.
-        string temStr = SecurityData.SHAstring("*" + userID + "*_*" + accesstoken + "*_*" + lv + "*_*" + data + "*");
-
-        if (temStr != sData)
+        if (SecurityData.SHAstring("*" + userID + "*_*" + accesstoken + "*_*" + lv + "*_*" + data + "*") != sData)
         {
             ServerError("INIT", 10002);
             return;
@@ -2083,7 +2078,6 @@ public class LormevexServer : MonoBehaviour {
     /// </summary>
     private void ServerError(string cmd, int errCode, string _msg)
     {
-        string temMsg = _msg;
         int temLevel = 0;
 
         if (lormevex.ErrorMsgString.msgDic.ContainsKey(errCode))
@@ -2091,7 +2085,7 @@ public class LormevexServer : MonoBehaviour {
             temLevel = lormevex.ErrorMsgString.msgDic[errCode].errlevel;
         }
 
-        ServerError(cmd, temMsg, errCode, temLevel);
+        ServerError(cmd, _msg, errCode, temLevel);
     }
 
     /// <summary>
@@ -2206,42 +2200,42 @@ public class LormevexServer : MonoBehaviour {
         string[] temArr = pData.Split(',');
         foreach (string str in temArr)
         {
-            string[] temArr2 = str.Split(':');
+            string[] keyValue = str.Split(':');
 
-            switch (temArr2[0])
+            switch (keyValue[0])
             {
                 case "NEXTLVBONUS":
-                    lormevex.PlayResult.NEXTLVBONUS = int.Parse(temArr2[1]);
+                    lormevex.PlayResult.NEXTLVBONUS = int.Parse(keyValue[1]);
                     break;
                 case "LEVELBONUS":
-                    lormevex.PlayResult.LEVELBONUS = int.Parse(temArr2[1]);
+                    lormevex.PlayResult.LEVELBONUS = int.Parse(keyValue[1]);
                     break;
                 case "BONUSSCORE":
-                    lormevex.PlayResult.BONUSSCORE = int.Parse(temArr2[1]);
+                    lormevex.PlayResult.BONUSSCORE = int.Parse(keyValue[1]);
                     break;
                 case "FINALSCORE":
-                    lormevex.PlayResult.FINALSCORE = int.Parse(temArr2[1]);
+                    lormevex.PlayResult.FINALSCORE = int.Parse(keyValue[1]);
                     break;
                 case "ADDEXP":
-                    lormevex.PlayResult.ADDEXP = int.Parse(temArr2[1]);
+                    lormevex.PlayResult.ADDEXP = int.Parse(keyValue[1]);
                     break;
                 case "LEVELUP":
-                    lormevex.PlayResult.LEVELUP = temArr2[1] == "Y";
+                    lormevex.PlayResult.LEVELUP = keyValue[1] == "Y";
                     break;
                 case "LVUPGOLD":
-                    lormevex.PlayResult.LVUPGOLD = int.Parse(temArr2[1]);
+                    lormevex.PlayResult.LVUPGOLD = int.Parse(keyValue[1]);
                     break;
                 case "LVUPMONEY":
-                    lormevex.PlayResult.LVUPMONEY = int.Parse(temArr2[1]);
+                    lormevex.PlayResult.LVUPMONEY = int.Parse(keyValue[1]);
                     break;
                 case "NEWHIGHSCORE":
-                    lormevex.PlayResult.NEWHIGHSCORE = int.Parse(temArr2[1]);
+                    lormevex.PlayResult.NEWHIGHSCORE = int.Parse(keyValue[1]);
                     break;
                 case "NEWRECENTSCORE":
-                    lormevex.PlayResult.NEWRECENTSCORE = int.Parse(temArr2[1]);
+                    lormevex.PlayResult.NEWRECENTSCORE = int.Parse(keyValue[1]);
                     break;
                 case "REFRESHWEEKRECORD":
-                    lormevex.PlayResult.REFRESHWEEKRECORD = temArr2[1] == "Y";
+                    lormevex.PlayResult.REFRESHWEEKRECORD = keyValue[1] == "Y";
                     break;
             }
         }
@@ -2429,7 +2423,7 @@ public class LormevexServer : MonoBehaviour {
         {
             case PandoraManager.KakaoRequest.LOGOUT:
                 if (onServerReqComplete != null)
-                    onServerReqComplete(("kakao_logout"));
+                    onServerReqComplete("kakao_logout");
                 if (onServerState != null) onServerState(lormevex.ServerStateMsg.KAKAO_LOGOUT);
                 // The logout handler removes itself after one logout.
                 PandoraManager.instance.onKakaoReqComplete -= onKakaologoutComplete;
@@ -2477,7 +2471,7 @@ public class LormevexServer : MonoBehaviour {
             case PandoraManager.KakaoRequest.LOGIN:
                 lormevex.GUIDebug.Log("LormevexServer==== getKakaoMyInfo");
                 if (onServerReqComplete != null)
-                    onServerReqComplete(("kakao_login"));
+                    onServerReqComplete("kakao_login");
                 if (onServerState != null) onServerState(lormevex.ServerStateMsg.KAKAO_GET_MYINFO);
                 PandoraManager.instance.getKakaoMyInfo();
                 PandoraManager.instance.kakaoGetExecuteStr();

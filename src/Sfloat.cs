@@ -33,12 +33,12 @@ using UnityEngine;
 		
 		public static Sfloat operator ++(Sfloat s1)
 		{
-			return s1 = (Sfloat)((float)s1 + 1.0f);
+			return s1 = (float)s1 + 1.0f;
 		}
 
 		public static Sfloat operator --(Sfloat s1)
 		{
-			return s1 = (Sfloat)((float)s1 - 1.0f);
+			return s1 = (float)s1 - 1.0f;
 		}
 
 	}

@@ -30,11 +30,11 @@ using UnityEngine;
 		
 		public static Sint operator ++(Sint s1)
 		{
-			return s1 = (Sint)((int)s1 + 1);
+			return s1 = (int)s1 + 1;
 		}
 		
 		public static Sint operator --(Sint s1)
 		{
-			return s1 = (Sint)((int)s1 - 1);
+			return s1 = (int)s1 - 1;
 		}
 	}

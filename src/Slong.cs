@@ -22,11 +22,11 @@ using UnityEngine;
 		}
 		
 		public static Slong operator ++(Slong s1) {
-			return s1 = (Slong)((long)s1 + 1L);
+			return s1 = (long)s1 + 1L;
 		}
 
 		public static Slong operator --(Slong s1) {
-			return s1 = (Slong)((long)s1 - 1L);
+			return s1 = (long)s1 - 1L;
 		}	
 
 	}
