@@ -279,7 +279,7 @@ public class GameMain : MonoBehaviour
 			missionScore.transform.localPosition = new Vector3(missionScore.transform.localPosition.x, 525f, missionScore.transform.localPosition.z);
 		}
 		
-		int random = (int)Random.Range(10, 100);
+		int random = Random.Range(10, 100);
 		// Whatever the loop count, sTimer ends at 1.
 		for(int i=0; i<random; i++)
 		{
@@ -665,7 +665,7 @@ public class GameMain : MonoBehaviour
 		feverGauge.sliderValue = 0f;
 		sTimer = 1f;
 		sDeltaTime = 0f;
-		timeGauge.sliderValue = (float)sTimer;
+		timeGauge.sliderValue = sTimer;
 		
 		totalTouchCount = 0;
 		autoTouchCount = 0;
@@ -833,33 +833,33 @@ public class GameMain : MonoBehaviour
 		{
 			sDeltaTime += Time.deltaTime;
 			
-			int third;
+			int secondsLeft;
 			if(this.isOnTimeItem && this.isUseTimeItem)
 			{
-				// sTimer runs from 1 down to 0 as a fraction of the round. third is the whole
+				// sTimer runs from 1 down to 0 as a fraction of the round. secondsLeft is the whole
 				// seconds left; for example, 0.25 of 60 s gives 15.
 				sTimer -= Time.deltaTime / this.timeItemBonusTime;
 				this.timeGauge.sliderValue = this.sTimer;
-				third = (int)((float)sTimer * this.timeItemBonusTime);
+				secondsLeft = (int)((float)sTimer * this.timeItemBonusTime);
 			}
 			else
 			{
 				sTimer -= Time.deltaTime / gameTime;
-				timeGauge.sliderValue = (float)sTimer;
-				third = (int)((float)sTimer * gameTime);
+				timeGauge.sliderValue = sTimer;
+				secondsLeft = (int)((float)sTimer * gameTime);
 			}
 			
-			timerSet.ChangeNumber(third);
+			timerSet.ChangeNumber(secondsLeft);
 			
 			// The countdown sounds for seconds 9 down to 0 play once each per round, guarded by
 			// isTimecount.
-			if(third < 10 && !this.isTimecount[third])
+			if(secondsLeft < 10 && !this.isTimecount[secondsLeft])
 			{
-				SoundManager.instance.Play(this.timerSound[third]);
-				isTimecount[third] = true;
+				SoundManager.instance.Play(this.timerSound[secondsLeft]);
+				isTimecount[secondsLeft] = true;
 			}
 			
-			if(!isCountdownStart && third == 10)
+			if(!isCountdownStart && secondsLeft == 10)
 			{
 				isCountdownStart = true;
 			}
@@ -873,7 +873,7 @@ public class GameMain : MonoBehaviour
 					SoundManager.instance.Play(this.voiceSound[3]);
 					this.isUseTimeItem = true;
 					sTimer = 1;
-					timeGauge.sliderValue = (float)sTimer;
+					timeGauge.sliderValue = sTimer;
 				}
 				else
 				{
@@ -892,12 +892,12 @@ public class GameMain : MonoBehaviour
 				{
 					secureTimeCount = 0;
 					
-					if(secureOldTime == third)
+					if(secureOldTime == secondsLeft)
 					{
 						isTimeLock = true;
 					}
 					
-					secureOldTime = third;
+					secureOldTime = secondsLeft;
 				}
 			}
 		}
@@ -1192,18 +1192,18 @@ public class GameMain : MonoBehaviour
 				tk2dAnimatedSprite blockObject = this.blocks[i][j];
 				blockObject.gameObject.transform.parent = this.blockBoard.gameObject.transform;
 				
-				int num = this.blocksNum[i][j];
+				int blockNum = this.blocksNum[i][j];
 				
 				blockObject.blockMain = blockObject.gameObject.GetComponent<BlockMain>();
-				blockObject.blockMain.blockNum = num;
+				blockObject.blockMain.blockNum = blockNum;
 				
-				blockObject.SetFrame(num);
+				blockObject.SetFrame(blockNum);
 		
-				blockObject.blockMain.blockNum = num;
+				blockObject.blockMain.blockNum = blockNum;
 				blockObject.name = "block_" + i + "_" + j;
 				
 				this.blocks[i][j] = blockObject;
-				this.blocksNum[i][j] = num;
+				this.blocksNum[i][j] = blockNum;
 				
 				Hashtable hash = new Hashtable();
 				
@@ -1405,10 +1405,10 @@ public class GameMain : MonoBehaviour
 		// hold a bomb. Either way a random remaining group is returned, or null if there is none.
 		if(findType > 0)
 		{
-			ArrayList newArray = new ArrayList();
+			ArrayList filteredResults = new ArrayList();
 			for(int i=0; i<results.Count; i++)
 			{
-				bool isCheck = false;
+				bool hasItem = false;
 				ArrayList blockInfo = (ArrayList)results[i];
 				for(int j=0; j<blockInfo.Count; j++)
 				{
@@ -1417,30 +1417,30 @@ public class GameMain : MonoBehaviour
 					{
 						if(block != null && block.blockMain.isColorItem)
 						{
-							isCheck = true;
+							hasItem = true;
 						}
 					}
 					else if(findType == 2)
 					{
 						if(block != null && block.blockMain.isBombItem)
 						{
-							isCheck = true;
+							hasItem = true;
 						}
 					}
 				}
 				
-				if(!isCheck)
+				if(!hasItem)
 				{
-					newArray.Add(blockInfo);
+					filteredResults.Add(blockInfo);
 				}
 			}
 			
-			if(newArray.Count == 0)
+			if(filteredResults.Count == 0)
 			{
 				return null;
 			}
 			
-			return (ArrayList)newArray[ Random.Range(0, newArray.Count) ];
+			return (ArrayList)filteredResults[ Random.Range(0, filteredResults.Count) ];
 		}
 		else
 		{
@@ -1497,8 +1497,7 @@ public class GameMain : MonoBehaviour
 			// block of one random colour through ApplyRandomBlockItem.
 			selectedBlockNum = block.GetCurrentFrame();
 			
-			int bonus = block.blockMain.GetActiveBonus();
-			if(bonus >= 0)
+			if(block.blockMain.GetActiveBonus() >= 0)
 			{
 				UpdateBonusStep();
 			}
@@ -1791,9 +1790,9 @@ public class GameMain : MonoBehaviour
 			// When fewer than 3 matchable groups remain, three cells in one row are painted a
 			// single colour to force a match. startX comes from GetBlockColor (0 to 4), so startX
 			// + 2 stays within the 7 columns.
-			int startY = (int)UnityEngine.Random.Range(rowCount-5, rowCount-1);
+			int startY = UnityEngine.Random.Range(rowCount-5, rowCount-1);
 			int startX = GetBlockColor();
-			int num = GetBlockColor();
+			int blockNum = GetBlockColor();
 			
 			int blankCount = 0;
 			
@@ -1829,9 +1828,9 @@ public class GameMain : MonoBehaviour
 				{
 					tk2dAnimatedSprite temp = blocks[startY][i];
 	
-					temp.SetFrame(num);
-					temp.blockMain.blockNum = num;
-					this.blocksNum[startY][i] = num;
+					temp.SetFrame(blockNum);
+					temp.blockMain.blockNum = blockNum;
+					this.blocksNum[startY][i] = blockNum;
 				}
 				
 				this.checkNoSameBlockCreateCallCount = 0;
@@ -1861,8 +1860,8 @@ public class GameMain : MonoBehaviour
 	{
 		// The parameters are row first, then column. An empty cell counts as "has same", so
 		// callers never place items or forced triples on it.
-		int num = this.blocksNum[y][x];
-		if(num == -1)
+		int blockNum = this.blocksNum[y][x];
+		if(blockNum == -1)
 		{
 			return true;
 		}
@@ -1870,18 +1869,18 @@ public class GameMain : MonoBehaviour
 		int count = 0;
 		// Each arm counts same-coloured cells next to the neighbour on that side. Two or more
 		// means tapping this cell would already clear a group of three.
-		if(x-1 > -1 && this.blocksNum[y][x-1] == num)
+		if(x-1 > -1 && this.blocksNum[y][x-1] == blockNum)
 		{
 			count += 1;
-			if(x-2 > -1 && this.blocksNum[y][x-2] == num)
+			if(x-2 > -1 && this.blocksNum[y][x-2] == blockNum)
 			{
 				count += 1;
 			}
-			if(y > 0 && x > 0 && this.blocksNum[y-1][x-1] == num)
+			if(y > 0 && x > 0 && this.blocksNum[y-1][x-1] == blockNum)
 			{
 				count += 1;
 			}
-			if(y + 1 < this.rowCount && x > 0 && this.blocksNum[y+1][x-1] == num)
+			if(y + 1 < this.rowCount && x > 0 && this.blocksNum[y+1][x-1] == blockNum)
 			{
 				count += 1;
 			}
@@ -1892,18 +1891,18 @@ public class GameMain : MonoBehaviour
 		}
 		
 		count = 0;
-		if(y-1 > -1 && this.blocksNum[y-1][x] == num)
+		if(y-1 > -1 && this.blocksNum[y-1][x] == blockNum)
 		{
 			count += 1;
-			if(y-2 > -1 && this.blocksNum[y-2][x] == num)
+			if(y-2 > -1 && this.blocksNum[y-2][x] == blockNum)
 			{
 				count += 1;
 			}
-			if(y > 0 && x > 0 && this.blocksNum[y-1][x-1] == num)
+			if(y > 0 && x > 0 && this.blocksNum[y-1][x-1] == blockNum)
 			{
 				count += 1;
 			}
-			if(y > 0 && x + 1 < this.rowCount && this.blocksNum[y-1][x+1] == num)
+			if(y > 0 && x + 1 < this.rowCount && this.blocksNum[y-1][x+1] == blockNum)
 			{
 				count += 1;
 			}
@@ -1914,18 +1913,18 @@ public class GameMain : MonoBehaviour
 		}
 		
 		count = 0;
-		if(x+1 < this.rowCount && this.blocksNum[y][x+1] == num)
+		if(x+1 < this.rowCount && this.blocksNum[y][x+1] == blockNum)
 		{
 			count += 1;
-			if(x+2 < this.rowCount && this.blocksNum[y][x+2] == num)
+			if(x+2 < this.rowCount && this.blocksNum[y][x+2] == blockNum)
 			{
 				count += 1;
 			}
-			if(y > 0 && y+1 < this.rowCount && x + 1 < this.rowCount && this.blocksNum[y-1][x+1] == num)
+			if(y > 0 && y+1 < this.rowCount && x + 1 < this.rowCount && this.blocksNum[y-1][x+1] == blockNum)
 			{
 				count += 1;
 			}
-			if(y + 1 < this.rowCount && x +1  < this.rowCount && this.blocksNum[y+1][x+1] == num)
+			if(y + 1 < this.rowCount && x +1  < this.rowCount && this.blocksNum[y+1][x+1] == blockNum)
 			{
 				count += 1;
 			}
@@ -1936,18 +1935,18 @@ public class GameMain : MonoBehaviour
 		}
 		
 		count = 0;
-		if(y+1 < this.rowCount && this.blocksNum[y+1][x] == num)
+		if(y+1 < this.rowCount && this.blocksNum[y+1][x] == blockNum)
 		{
 			count += 1;
-			if(y+2 < this.rowCount && this.blocksNum[y+2][x] == num)
+			if(y+2 < this.rowCount && this.blocksNum[y+2][x] == blockNum)
 			{
 				count += 1;
 			}
-			if(y+1 < this.rowCount && x > 0 && this.blocksNum[y+1][x-1] == num)
+			if(y+1 < this.rowCount && x > 0 && this.blocksNum[y+1][x-1] == blockNum)
 			{
 				count += 1;
 			}
-			if(y+1 < this.rowCount && x+1 < this.rowCount && this.blocksNum[y+1][x+1] == num)
+			if(y+1 < this.rowCount && x+1 < this.rowCount && this.blocksNum[y+1][x+1] == blockNum)
 			{
 				count += 1;
 			}
@@ -1981,11 +1980,11 @@ public class GameMain : MonoBehaviour
 				{
 					sameBlocks.Add(new Vector2(x-1, y));
 				}
-				if(y+1 < 7 && blocksNum[x][y+1] == selectedBlockNum && !sameBlocks.Contains(new Vector2(x, y+1)))
+				if(y+1 < this.rowCount && blocksNum[x][y+1] == selectedBlockNum && !sameBlocks.Contains(new Vector2(x, y+1)))
 				{
 					sameBlocks.Add(new Vector2(x, y+1));
 				}
-				if(x+1 < 7 && blocksNum[x+1][y] == selectedBlockNum && !sameBlocks.Contains(new Vector2(x+1, y)))
+				if(x+1 < this.rowCount && blocksNum[x+1][y] == selectedBlockNum && !sameBlocks.Contains(new Vector2(x+1, y)))
 				{
 					sameBlocks.Add(new Vector2(x+1, y));
 				}
@@ -2029,11 +2028,11 @@ public class GameMain : MonoBehaviour
 					{
 						checkedBlocks.Add(new Vector2(x-1, y));
 					}
-					if(y+1 < 7 && !checkedBlocks.Contains(new Vector2(x, y+1)))
+					if(y+1 < this.rowCount && !checkedBlocks.Contains(new Vector2(x, y+1)))
 					{
 						checkedBlocks.Add(new Vector2(x, y+1));
 					}
-					if(x+1 < 7 && !checkedBlocks.Contains(new Vector2(x+1, y)))
+					if(x+1 < this.rowCount && !checkedBlocks.Contains(new Vector2(x+1, y)))
 					{
 						checkedBlocks.Add(new Vector2(x+1, y));
 					}
@@ -2067,7 +2066,7 @@ public class GameMain : MonoBehaviour
 	
 	void ApplyColorItem()
 	{
-		int num = GetBlockColor();
+		int blockNum = GetBlockColor();
 		int startX = UnityEngine.Random.Range(1, 3);
 		int startY = UnityEngine.Random.Range(1, 3);
 		
@@ -2102,9 +2101,9 @@ public class GameMain : MonoBehaviour
 				}
 				else
 				{
-					this.blocksNum[x][y] = num;
-					b.SetFrame(num);
-					b.blockMain.blockNum = num;
+					this.blocksNum[x][y] = blockNum;
+					b.SetFrame(blockNum);
+					b.blockMain.blockNum = blockNum;
 				}
 			}
 		}
@@ -2122,24 +2121,24 @@ public class GameMain : MonoBehaviour
 		// Every score constant is raised by the mission bonus percentage. For example, at 20% base
 		// 135 becomes 162, per-block 45 becomes 54, and the size cap 10 becomes 12.
 		int baseScore = 135;
-		baseScore += (int)Mathf.Round((float)baseScore * bonusScoreRatio);
+		baseScore += (int)Mathf.Round(baseScore * bonusScoreRatio);
 		
 		int addNormalScore = 45;
-		addNormalScore += (int)Mathf.Round((float)addNormalScore * bonusScoreRatio);
+		addNormalScore += (int)Mathf.Round(addNormalScore * bonusScoreRatio);
 		
 		int changeScoreValue = 10;
-		changeScoreValue += (int)Mathf.Round((float)changeScoreValue * bonusScoreRatio);
+		changeScoreValue += (int)Mathf.Round(changeScoreValue * bonusScoreRatio);
 		
 		int feverModeScore = 425;
-		feverModeScore += (int)Mathf.Round((float)feverModeScore * bonusScoreRatio);
+		feverModeScore += (int)Mathf.Round(feverModeScore * bonusScoreRatio);
 		
 		int fireBallModeScore = 630;
-		fireBallModeScore += (int)Mathf.Round((float)fireBallModeScore * bonusScoreRatio);
+		fireBallModeScore += (int)Mathf.Round(fireBallModeScore * bonusScoreRatio);
 		
 		int bombItemScore = 1000;
-		bombItemScore += (int)Mathf.Round((float)bombItemScore * bonusScoreRatio);
+		bombItemScore += (int)Mathf.Round(bombItemScore * bonusScoreRatio);
 		
-		int ments = 0;
+		int missionBlockClearCount = 0;
 		
 		// A clear of 20 or more blocks plays one voice. A clear of 16 to 19 blocks plays a random
 		// pick of index 7 or 8, since Random.Range excludes the upper bound for ints.
@@ -2213,7 +2212,7 @@ public class GameMain : MonoBehaviour
 				// count is above zero.
 				if(this.blocksNum[x][y] == this.missionBlockNum && this.missionBlockCount > 0)
 				{
-					ments++;
+					missionBlockClearCount++;
 				}
 				
 				blockPool.Add(b);
@@ -2270,7 +2269,7 @@ public class GameMain : MonoBehaviour
 		{
 			if(missionBlockCount > 0)
 			{
-				missionBlockCount -= ments;
+				missionBlockCount -= missionBlockClearCount;
 				// When the mission count reaches zero it spawns a bonus random block item.
 				// CreateRandomBlockItem then sets the count to -2, so further clears skip the
 				// mission until UpdateBonusStep resets it.
@@ -2293,28 +2292,28 @@ public class GameMain : MonoBehaviour
 			if(isFindBombItem)
 			{
 				isFindBombItem = false;
-				UpdateScore((int)bombItemScore * sameBlocks.Count);
+				UpdateScore(bombItemScore * sameBlocks.Count);
 			}
 			else if(isFireBallMode)
 			{
-				UpdateScore((int)fireBallModeScore * sameBlocks.Count);
+				UpdateScore(fireBallModeScore * sameBlocks.Count);
 			}
 			else if(isFeverMode)
 			{
-				UpdateScore((int)feverModeScore * sameBlocks.Count);
+				UpdateScore(feverModeScore * sameBlocks.Count);
 			}
 			else
 			{
 				// With no bonus, a group of 3 to 10 scores (135 + (n - 3) × 45) × n. For example,
 				// 5 blocks give 225 × 5 = 1125.
-				if(sameBlocks.Count <= (int)changeScoreValue && sameBlocks.Count >= this.minSameBlockCount)
+				if(sameBlocks.Count <= changeScoreValue && sameBlocks.Count >= this.minSameBlockCount)
 				{
-					UpdateScore(( (int)baseScore + ((int)sameBlocks.Count - 3) * (int)addNormalScore) * (int)sameBlocks.Count);
+					UpdateScore(( baseScore + (sameBlocks.Count - 3) * addNormalScore) * sameBlocks.Count);
 				}
 				else if(sameBlocks.Count >= this.minSameBlockCount)
 				{
 					// Larger groups score 45 × n × 10 flat. For example, 12 blocks give 5400.
-					UpdateScore((int)addNormalScore*sameBlocks.Count*(int)changeScoreValue);
+					UpdateScore(addNormalScore*sameBlocks.Count*changeScoreValue);
 				}
 
 				// A normal clear of 8 or more blocks creates a random block item, unless the clear
@@ -2388,11 +2387,11 @@ public class GameMain : MonoBehaviour
 								{
 									sameBlocks.Add(new Vector2(x-1, y));
 								}
-								if(y+1 < 7 && blocksNum[x][y+1] == selectedBlockNum && !sameBlocks.Contains(new Vector2(x, y+1)))
+								if(y+1 < rowCount && blocksNum[x][y+1] == selectedBlockNum && !sameBlocks.Contains(new Vector2(x, y+1)))
 								{
 									sameBlocks.Add(new Vector2(x, y+1));
 								}
-								if(x+1 < 7 && blocksNum[x+1][y] == selectedBlockNum && !sameBlocks.Contains(new Vector2(x+1, y)))
+								if(x+1 < rowCount && blocksNum[x+1][y] == selectedBlockNum && !sameBlocks.Contains(new Vector2(x+1, y)))
 								{
 									sameBlocks.Add(new Vector2(x+1, y));
 								}
@@ -2614,23 +2613,23 @@ public class GameMain : MonoBehaviour
 		float delay = 0.08f;
 		for(int i=0; i<rowCount; i++)
 		{
-			int changeDirection = 0;
+			int blankCount = 0;
 			for(int j=rowCount-1; j>-1; j--)
 			{
 				// The first pass only starts each block's fall to its new height, reading
-				// positions before the arrays are shifted. changeDirection counts the empty cells
+				// positions before the arrays are shifted. blankCount counts the empty cells
 				// below a block in its column; row 0 is the top.
 				if(this.blocksNum[j][i] == -1)
 				{
-					changeDirection += 1;
+					blankCount += 1;
 					continue;
 				}
-				else if(changeDirection > 0)
+				else if(blankCount > 0)
 				{
 					tk2dAnimatedSprite temp = blocks[j][i];
 					// For example, a block in row 2 with 3 empty cells below falls to 736 - 90 × 5
 					// = 286.
-					float y = startPositionY - blockSize * (j + changeDirection);
+					float y = startPositionY - blockSize * (j + blankCount);
 					
 					temp.blockMain.StartMove(y, delay);
 				}
@@ -2699,9 +2698,9 @@ public class GameMain : MonoBehaviour
 		
 		for(int i=0; i<rowCount; i++)
 		{
-			int mementsCount = 0;
+			int newBlockDepthOffset = 0;
 			
-			int max = 0;
+			int newBlockCount = 0;
 			for(int j=rowCount-1; j>-1; j--)
 			{
 				if(this.blocksNum[j][i] == -1)
@@ -2714,7 +2713,7 @@ public class GameMain : MonoBehaviour
 					tk2dAnimatedSprite newBlock = (tk2dAnimatedSprite)this.blockPool[this.blockPool.Count-1];
 					this.blockPool.RemoveAt(this.blockPool.Count-1);
 					
-					newBlock.transform.position = new Vector3(tempX, tempY + blockDropY, 300 - mementsCount);
+					newBlock.transform.position = new Vector3(tempX, tempY + blockDropY, 300 - newBlockDepthOffset);
 					
 					int blockNum = GetBlockColor();
 					if(isFeverModeNextCreate)
@@ -2734,11 +2733,11 @@ public class GameMain : MonoBehaviour
 					// Each newly spawned block in a column waits 0.04 s longer than the one
 					// spawned before it. For example, the third new block starts after 0.12 + 0.08
 					// = 0.2 s.
-					newBlock.blockMain.StartMove(tempY, (duration + (delay * max)));
+					newBlock.blockMain.StartMove(tempY, (duration + (delay * newBlockCount)));
 					
 					isCreate = true;
-					max += 1;
-					mementsCount += 1;
+					newBlockCount += 1;
+					newBlockDepthOffset += 1;
 				}
 			}
 		}
@@ -2885,9 +2884,9 @@ public class GameMain : MonoBehaviour
 		}
 	}
  	
-	tk2dAnimatedSprite GetBlockBySameBlocks(Vector2 vector2)
+	tk2dAnimatedSprite GetBlockBySameBlocks(Vector2 cell)
 	{
-		return blocks[(int)vector2.x][(int)vector2.y];
+		return blocks[(int)cell.x][(int)cell.y];
 	}
 	
 	
@@ -2923,7 +2922,7 @@ public class GameMain : MonoBehaviour
 		
 		// The gauge never goes below 0. On reaching 1 it resets and places a fever item on the
 		// board.
-		feverGaugeValue += (float)amount;
+		feverGaugeValue += amount;
 		if(this.feverGaugeValue < 0)
 		{
 			this.feverGaugeValue = 0;
@@ -2951,8 +2950,8 @@ public class GameMain : MonoBehaviour
 		int x = Random.Range(0, rowCount);
 		int y = Random.Range(0, rowCount);
 		
-		bool isNotBlank = CheckHasSameBlock(x, y);
-		if(isNotBlank)
+		bool hasSameBlock = CheckHasSameBlock(x, y);
+		if(hasSameBlock)
 		{
 			hasSameBlockCallCount++;
 		}
@@ -2966,7 +2965,7 @@ public class GameMain : MonoBehaviour
 		// The method retries recursively until it hits a plain colour cell that is not already
 		// part of a match. hasSameBlockCallCount stops the search after more than 40 such hits,
 		// and then no item is placed.
-		if(blocksNum[x][y] == -1 || blocksNum[x][y] >= 10 || (isNotBlank && hasSameBlockCallCount < 40))
+		if(blocksNum[x][y] == -1 || blocksNum[x][y] >= 10 || (hasSameBlock && hasSameBlockCallCount < 40))
 		{
 			CreateFeverItem();
 		}
@@ -3012,13 +3011,13 @@ public class GameMain : MonoBehaviour
 		
 		tk2dAnimatedSprite block = blocks[x][y];
 		
-		bool isNotBlank = CheckHasSameBlock(x, y);
-		if(isNotBlank)
+		bool hasSameBlock = CheckHasSameBlock(x, y);
+		if(hasSameBlock)
 		{
 			hasSameBlockCallCount++;
 		}
 		
-		if(blocksNum[x][y] == -1 || blocksNum[x][y] >= 10 || isNotBlank || block.blockMain.isBombItem || block.blockMain.isColorItem)
+		if(blocksNum[x][y] == -1 || blocksNum[x][y] >= 10 || hasSameBlock || block.blockMain.isBombItem || block.blockMain.isColorItem)
 		{
 			CreateRandomBlockItem(isBonus);
 		}
@@ -3041,7 +3040,7 @@ public class GameMain : MonoBehaviour
 		}
 	}
 	
-	void SetMove(GameObject obj, Vector2 pos)
+	void SetMove(GameObject target, Vector2 pos)
 	{
 		Hashtable hash = new Hashtable();
 		hash.Add("y", pos.y);
@@ -3049,7 +3048,7 @@ public class GameMain : MonoBehaviour
 		hash.Add("time", 0.5f);
 		hash.Add("islocal", true);
 		hash.Add("easeType", "easeInElastic");
-		iTween.MoveTo(obj, hash);
+		iTween.MoveTo(target, hash);
 	}
 	
 	void BlockLog()
@@ -3209,8 +3208,7 @@ public class GameMain : MonoBehaviour
 	
 	void ShowTimeOver()
 	{
-		bool isCatMode = IsCatMode();
-		if(isCatMode)
+		if(IsCatMode())
 		{
 			SoundManager.instance.Stop(this.catBgmAudioClip);
 			GameData.isPlayCatMode = true;
@@ -3323,14 +3321,14 @@ public class GameMain : MonoBehaviour
 				}
 				else if(this.blocksNum[i][j] == 10)
 				{
-					int temp = this.blocksNum[i][j];
+					int oldNum = this.blocksNum[i][j];
 					// The cell is written with a marker value and read back. If the value is
 					// unchanged, the current score is stored and SendScore sends that stored score
 					// instead of the final one.
 					this.blocksNum[i][j] = 100;
-					int temp2 = this.blocksNum[i][j];
+					int readBackNum = this.blocksNum[i][j];
 					
-					if(temp == temp2)
+					if(oldNum == readBackNum)
 					{
 						isBlockNumLock = true;
 						blockNumLockScore = score;
@@ -3342,11 +3340,11 @@ public class GameMain : MonoBehaviour
 				}
 				else if(this.blocksNum[i][j] == 11 && b.blockMain.GetActiveBonus() == -1)
 				{
-					int temp = this.blocksNum[i][j];
+					int oldNum = this.blocksNum[i][j];
 					this.blocksNum[i][j] = 110;
-					int temp2 = this.blocksNum[i][j];
+					int readBackNum = this.blocksNum[i][j];
 					
-					if(temp == temp2)
+					if(oldNum == readBackNum)
 					{
 						isBlockNumLock = true;
 						blockNumLockScore = score;
@@ -3362,11 +3360,11 @@ public class GameMain : MonoBehaviour
 					// is used. For example, bonus 2 adds 3000.
 					UpdateScore((b.blockMain.GetActiveBonus() + 1) * 1000);
 					
-					int temp = this.blocksNum[i][j];
+					int oldNum = this.blocksNum[i][j];
 					this.blocksNum[i][j] = 110;
-					int temp2 = this.blocksNum[i][j];
+					int readBackNum = this.blocksNum[i][j];
 					
-					if(temp == temp2)
+					if(oldNum == readBackNum)
 					{
 						isBlockNumLock = true;
 						blockNumLockScore = score;
@@ -3399,7 +3397,7 @@ public class GameMain : MonoBehaviour
 		GameData.score = score;
 		// Coins start at 10 and drop by one for every 4 misses, with a minimum of 4. For example,
 		// 14 misses give 7 and 30 misses give 4. A score of 0 gives no coins.
-		GameData.finishMoney = (Sint)(10 - (int)totalMissCount / 4);
+		GameData.finishMoney = 10 - (int)totalMissCount / 4;
 		
 		if(GameData.finishMoney < 4)
 		{
