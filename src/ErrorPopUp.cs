@@ -87,8 +87,8 @@ public class ErrorPopUp : MonoBehaviour {
 							LormevexServer.instance.AutoLogin();
 							this.gameObject.SetActiveRecursively(false);
 							return;
-				// Returns without hiding, so the pop-up stays up after the market opens. Line 406
-				// also keeps level 3 open.
+				// Returns without hiding, so the pop-up stays up after the market opens.
+				// The hide check at the end of Confirm also keeps level 3 open.
 				case 3 :	LormevexServer.instance.goMarket();
 							return;
 				case 4 :	if(eventLink != string.Empty)

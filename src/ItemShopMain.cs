@@ -86,20 +86,20 @@ public class ItemShopMain : MonoBehaviour {
 		}
 		lobbyMain.errorPopUp.Waiting(12.0f, true);
 
-		int n = lormevex.GAME_DATA.life;        
+		int heartCount = lormevex.GAME_DATA.life;        
 
         // Life is capped at 6 before it is stored in useTimeHeartCount.
-        if (n > 5) n = 6;
+        if (heartCount > 5) heartCount = 6;
 		
 		// Out of hearts only blocks a normal phone game; friend games and non-phone builds go
 		// ahead.
-		if(n <= 0 && GameData.IsPhone() && !GameData.isWithFriendGame){
+		if(heartCount <= 0 && GameData.IsPhone() && !GameData.isWithFriendGame){
 			lobbyMain.SetMoreHeartPopUp();
 			return;
 		}
         lobbyMain.SendStartGame();
 
-        useTimeHeartCount = n;
+        useTimeHeartCount = heartCount;
 		// 아이템-하트 사용     
 		enabled = false;
 		lobbyMain.gameMain.UseHeart();
@@ -142,8 +142,7 @@ public class ItemShopMain : MonoBehaviour {
 				// session; item 5 always goes to slot 3, the slot kept for it, and no other item does.
 				if(!GameData.isApplyPrevPurchaseItem && sale > 0){
 					for(int k=0; k<4; k++){
-						int n = GameData.buyItemList[k];
-						if(n < 0 && (k < 3 || i == 5)){
+						if(GameData.buyItemList[k] < 0 && (k < 3 || i == 5)){
 							if(i == 5) 
 								GameData.buyItemList[3] = i;
 							else 
@@ -233,9 +232,9 @@ public class ItemShopMain : MonoBehaviour {
 	private void SetItem(GameObject btnObj) {
 		// The item index is the first character of the button's object name, so button names must
 		// start with their digit.
-		int num = int.Parse(btnObj.ToString().Substring(0, 1));
+		int itemNum = int.Parse(btnObj.ToString().Substring(0, 1));
 		if(GameData.IsPhone()){
-			if(lormevex.GAME_DATA.money - lormevex.Shop.itemPriceList[num+1].money < 0){
+			if(lormevex.GAME_DATA.money - lormevex.Shop.itemPriceList[itemNum+1].money < 0){
 				lobbyMain.errorPopUp.UpdateConfirm(CONFIRM_TYPE.NOCANDY);
 				return;
 			}
@@ -243,7 +242,7 @@ public class ItemShopMain : MonoBehaviour {
 
 		SoundManager.instance.Play(lobbyMain.uiSound[0]);
 
-		itemHelpText.text = itemHelp[num];
+		itemHelpText.text = itemHelp[itemNum];
 
 		bool isCanAdd = true;
 
@@ -255,19 +254,19 @@ public class ItemShopMain : MonoBehaviour {
 		}
 
 		if (isCanAdd) {
-			if (num != 5)
+			if (itemNum != 5)
 				return;
 		}
 		
-		itemBtn[num].SetActiveRecursively(false);
-		disabledItemBtn[num].SetActiveRecursively(true);
+		itemBtn[itemNum].SetActiveRecursively(false);
+		disabledItemBtn[itemNum].SetActiveRecursively(true);
 
-		UpdateBuyItemList(num);
+		UpdateBuyItemList(itemNum);
 				
 		// The shown cookie count is lowered now; the money itself is only charged when the game
 		// starts.
 		if(GameData.IsPhone()){
-			lobbyMain.mainTitleBar.UpdateCookie(-lormevex.Shop.itemPriceList[num+1].money);
+			lobbyMain.mainTitleBar.UpdateCookie(-lormevex.Shop.itemPriceList[itemNum+1].money);
 		}
 	}
 
@@ -276,25 +275,25 @@ public class ItemShopMain : MonoBehaviour {
 
 		itemHelpText.text = defaultHelp;
 
-		int num = int.Parse(btnObj.ToString().Substring(0, 1));
+		int itemNum = int.Parse(btnObj.ToString().Substring(0, 1));
 		// The slot index is the 14th character of the parent's name, so slot object names must
 		// keep that layout.
-		int loadNum = int.Parse(btnObj.transform.parent.name.Substring(13, 1));
+		int slotNum = int.Parse(btnObj.transform.parent.name.Substring(13, 1));
 
-		itemBtn[num].SetActiveRecursively(true);
-		disabledItemBtn[num].SetActiveRecursively(false);
+		itemBtn[itemNum].SetActiveRecursively(true);
+		disabledItemBtn[itemNum].SetActiveRecursively(false);
 
-		// Item 5 always lives in slot 3, whatever loadNum the slot name gives.
-		if (num == 5) {
+		// Item 5 always lives in slot 3, whatever slotNum the slot name gives.
+		if (itemNum == 5) {
 			GameData.buyItemList[3] = -1;
 		} 
 		else {
-			GameData.buyItemList[loadNum] = -1;
+			GameData.buyItemList[slotNum] = -1;
 		}
-		selectedItem[loadNum].Remove();
+		selectedItem[slotNum].Remove();
 
 		if(GameData.IsPhone()){
-			lobbyMain.mainTitleBar.UpdateCookie(lormevex.Shop.itemPriceList[num+1].money);
+			lobbyMain.mainTitleBar.UpdateCookie(lormevex.Shop.itemPriceList[itemNum+1].money);
 		}
 	}
 
@@ -319,18 +318,18 @@ public class ItemShopMain : MonoBehaviour {
 	
 	private void SetHelp(GameObject btnObj) {
 		// Disabled-button names start with a two-digit number that is 12 more than the item index.
-		int num = int.Parse(btnObj.ToString().Substring(0, 2)) - 12;
-		itemHelpText.text = itemHelp[num];
+		int itemNum = int.Parse(btnObj.ToString().Substring(0, 2)) - 12;
+		itemHelpText.text = itemHelp[itemNum];
 
 		if(GameData.IsPhone()){
-			lobbyMain.mainTitleBar.UpdateCookie(lormevex.Shop.itemPriceList[num+1].money);
+			lobbyMain.mainTitleBar.UpdateCookie(lormevex.Shop.itemPriceList[itemNum+1].money);
 		}
 		
 		for (int i = 0; i < 4; i++) {
-			if (GameData.buyItemList[i] == num) {
+			if (GameData.buyItemList[i] == itemNum) {
 				selectedItem[i].Remove();
-				itemBtn[num].SetActiveRecursively(true);
-				disabledItemBtn[num].SetActiveRecursively(false);
+				itemBtn[itemNum].SetActiveRecursively(true);
+				disabledItemBtn[itemNum].SetActiveRecursively(false);
 				GameData.buyItemList[i] = -1;
 			}
 		}
@@ -346,11 +345,11 @@ public class ItemShopMain : MonoBehaviour {
 		heartSlot.UpdateHeart();
 
 		for (int i = 0; i < 4; i++) {
-			int num = GameData.buyItemList[i];
+			int itemNum = GameData.buyItemList[i];
 
-			if (num != -1) {
+			if (itemNum != -1) {
 				if(GameData.IsPhone()){
-					lobbyMain.mainTitleBar.UpdateCookie(-lormevex.Shop.itemPriceList[num+1].money);
+					lobbyMain.mainTitleBar.UpdateCookie(-lormevex.Shop.itemPriceList[itemNum+1].money);
 				}
 				
 				if (i == 3) {
@@ -359,9 +358,9 @@ public class ItemShopMain : MonoBehaviour {
 					disabledItemBtn[5].SetActiveRecursively(true);
 				}
 				else {
-					selectedItem[i].SetItem(num);
-					itemBtn[num].SetActiveRecursively(false);
-					disabledItemBtn[num].SetActiveRecursively(true);
+					selectedItem[i].SetItem(itemNum);
+					itemBtn[itemNum].SetActiveRecursively(false);
+					disabledItemBtn[itemNum].SetActiveRecursively(true);
 				}
 			}
 		}

@@ -446,15 +446,13 @@ public class LobbyMain : MonoBehaviour {
 	/// </summary>
 	private void CheckBottomMenuBtn() {
 		
-		Transform btnTransform = withFriendBtn.transform;
-		
 		eventBtn.transform.localPosition = new Vector3(-300,0,0);
 		
 		giftBtn.transform.localPosition = new Vector3(-300,0,0);
 		
 		nomalGameBtn.transform.localPosition = new Vector3(-300,0,0);
 		
-		btnTransform.localPosition = new Vector3(-300,0,0);
+		withFriendBtn.transform.localPosition = new Vector3(-300,0,0);
 		withFriendBtn.SetActiveRecursively(false);
 
 		nomalGameBtn.SetActiveRecursively(false);
@@ -1870,7 +1868,7 @@ public class LobbyMain : MonoBehaviour {
 				if( errorCode == 10001 && REQUEST_TIMEOUT_COUNT == 0 ) {
 					GameData.isSendFinish = false;
 					REQUEST_TIMEOUT_COUNT += 1;
-					LormevexServer.instance.sendFinish((int)GameData.score, (int)GameData.finishMoney, GameData.badUser);
+					LormevexServer.instance.sendFinish(GameData.score, GameData.finishMoney, GameData.badUser);
 					return;
 				}
 				break;
@@ -1879,7 +1877,7 @@ public class LobbyMain : MonoBehaviour {
 				if( errorCode == 10001 && REQUEST_TIMEOUT_COUNT == 0 ) {
 					GameData.isSendFinish = false;
 					REQUEST_TIMEOUT_COUNT += 1;
-					LormevexServer.instance.sendCoopFinish((int)GameData.score, (int)GameData.finishMoney, GameData.badUser);
+					LormevexServer.instance.sendCoopFinish(GameData.score, GameData.finishMoney, GameData.badUser);
 					return;
 				}
 				break;

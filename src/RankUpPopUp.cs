@@ -78,7 +78,7 @@ public class RankUpPopUp : MonoBehaviour {
 	void SendHeart(GameObject go){
 		if (uid_1 != null){
 			GameData.sendUid = uid_1;
-            GameData.sendNickname = nickName_1.text.ToString(); ;
+            GameData.sendNickname = nickName_1.text;
 			LobbyMain.instance.errorPopUp.UpdateConfirm(CONFIRM_TYPE.RANKUP_SENDHEART);
 			SoundManager.instance.Play(lobbyMain.uiSound[0]);
 		}

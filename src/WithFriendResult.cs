@@ -183,7 +183,7 @@ public class WithFriendResult : MonoBehaviour {
 		float fromVal = 1f;
 		// The gauge runs from 1 (empty) down by the share of the goal reached. For example, 3000 +
 		// 2000 points against a goal of 10000 gives 1 - 0.5 = 0.5.
-		float toVal = 1f - ( ( (float)myMissonScore + (float)friendMissionScore ) / (float)missionScore );
+		float toVal = 1f - ( ( (float)myMissonScore + friendMissionScore ) / missionScore );
 
 		Hashtable hashGauge = new Hashtable();
 		hashGauge.Add( "delay", 0.5f );
@@ -378,10 +378,9 @@ public class WithFriendResult : MonoBehaviour {
 	private void Retry ( GameObject ob ) {
 		iTween.Stop( this.gameObject );
 		if ( GameData.IsPhone() ) {
-			int tmpLife = lormevex.GAME_DATA.life;
 			// With one heart or fewer, a popup is shown and the method returns early, so the
 			// server retry is not sent and the confetti is not removed.
-			if ( tmpLife <= 1 && GameData.IsPhone() ) {//	하트 없을 때 광고 보여주기 핸드폰
+			if ( lormevex.GAME_DATA.life <= 1 && GameData.IsPhone() ) {//	하트 없을 때 광고 보여주기 핸드폰
 				LobbyMain.instance.errorPopUp.UpdateConfirm( CONFIRM_TYPE.NOHEART_TO_RETRY );
                 return;
 			}
@@ -645,14 +644,14 @@ public class WithFriendResult : MonoBehaviour {
 		
 		// The goal score and candy labels blink between opacity 1 and 0.1; ChangeMissionScoreAlpha
 		// ends the blink.
-		Hashtable failBgHash = new Hashtable();
-		failBgHash.Add( "from", 1 );
-		failBgHash.Add( "to", 0.1f );
-		failBgHash.Add( "time", 0.2f );
-		failBgHash.Add( "onupdate", "ChangeMissionScoreAlpha" );
-		failBgHash.Add( "easeType", "linear" );
-		failBgHash.Add( "looptype", "pingpong" );
-		iTween.ValueTo( this.gameObject, failBgHash );
+		Hashtable blinkHash = new Hashtable();
+		blinkHash.Add( "from", 1 );
+		blinkHash.Add( "to", 0.1f );
+		blinkHash.Add( "time", 0.2f );
+		blinkHash.Add( "onupdate", "ChangeMissionScoreAlpha" );
+		blinkHash.Add( "easeType", "linear" );
+		blinkHash.Add( "looptype", "pingpong" );
+		iTween.ValueTo( this.gameObject, blinkHash );
 	}
 	
 	private void ChangeMissionScoreAlpha ( float val ) {
