@@ -71,13 +71,13 @@ public class BlockMain : MonoBehaviour {
 		if (isDisable) return;
 		
 		isDisable = true;
-		transform.gameObject.GetComponent<tk2dAnimatedSprite>().SetFrame((int)5);
+		transform.gameObject.GetComponent<tk2dAnimatedSprite>().SetFrame(5);
 		StartCoroutine(Wait(0.3f));
 	}
 	
 	IEnumerator Wait(float seconds) {
         yield return new WaitForSeconds(seconds);
-		gameObject.GetComponent<tk2dAnimatedSprite>().SetFrame((int)blockNum);
+		gameObject.GetComponent<tk2dAnimatedSprite>().SetFrame(blockNum);
 		isDisable = false;
     }
 	

@@ -81,7 +81,7 @@ public class ChoiceCoOpFriend : MonoBehaviour {
 		List<GameUser> rankingList = GAME_DATA.getFriendRanking();
 		for ( int idx = 0 ; idx < rankingList.Count ; ++idx )
 		{
-			GameUser gu = (GameUser)rankingList[idx];
+			GameUser gu = rankingList[idx];
 			if ( gu.userID == GAME_DATA.localUser.userID )
 			{
 				rankingList.RemoveAt( idx );

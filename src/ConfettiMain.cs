@@ -16,13 +16,13 @@ public class ConfettiMain : MonoBehaviour {
 	void Start () {
 		upMovePower = Random.Range(20,50);
 		
-		rndMoveX = Random.Range((int)-1, (int)1);
-		rndMoveY = Random.Range((int)-3, (int)-6);
+		rndMoveX = Random.Range(-1, 1);
+		rndMoveY = Random.Range(-3, -6);
 		
 		// The integer Range excludes its maximum, so each spin rate is -3..2 degrees per frame.
-		rndX = Random.Range((int)-3, (int)3);
-		rndY = Random.Range((int)-3, (int)3);
-		rndZ = Random.Range((int)-3, (int)3);
+		rndX = Random.Range(-3, 3);
+		rndY = Random.Range(-3, 3);
+		rndZ = Random.Range(-3, 3);
 		
 		tk2dAnimatedSprite aSprite = gameObject.GetComponent<tk2dAnimatedSprite>();
 		aSprite.Play("confetti");

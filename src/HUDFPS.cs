@@ -26,9 +26,8 @@ public class HUDFPS : MonoBehaviour
 	    // screen.
 	    if( timeleft <= 0.0 )
 	    {
-	        float fps = (float)accum/frames;
-	        string fpsStr = System.String.Format("{0:F2} FPS",fps);
-			this.fpsStr = fpsStr;
+	        float fps = accum/frames;
+			fpsStr = System.String.Format("{0:F2} FPS",fps);
 	     
 	        timeleft = updateInterval;
 	        accum = 0.0f;

@@ -85,7 +85,7 @@ public class HeartSlot : MonoBehaviour
 			if( tick < 0 ) lifeTickText.text = " 0:00";
 			else
 			{
-				int sec = (int)tick%60;
+				int sec = tick%60;
 				
 				string dec = sec.ToString();
 				

@@ -110,7 +110,7 @@ public class LevelUpPopUp : MonoBehaviour {
 		// A zero-distance MoveBy used as a timer: it calls ShowBird after 0.5s.
 		args = new Hashtable();
 		args.Add("delay", 0.5f);
-		args.Add("x", (int)0.0f);
+		args.Add("x", 0);
 		args.Add("time", 0);
 		args.Add("oncomplete","ShowBird");
 		args.Add("onCompleteTarget", this.gameObject);

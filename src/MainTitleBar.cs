@@ -70,7 +70,7 @@ public class MainTitleBar : MonoBehaviour {
 		
 		// Fraction of the way through the current level, for example exp 150 between 100 and 200
 		// gives 0.5, shown as 50%. A level whose endExp equals its startExp counts as full.
-		float gaugeValue = lormevex.GAME_DATA.endExp == lormevex.GAME_DATA.startExp ? 1f : (float)((float)(lormevex.GAME_DATA.exp - lormevex.GAME_DATA.startExp) / (float)(lormevex.GAME_DATA.endExp - lormevex.GAME_DATA.startExp));
+		float gaugeValue = lormevex.GAME_DATA.endExp == lormevex.GAME_DATA.startExp ? 1f : (float)(lormevex.GAME_DATA.exp - lormevex.GAME_DATA.startExp) / (float)(lormevex.GAME_DATA.endExp - lormevex.GAME_DATA.startExp);
 		
 		if (lormevex.GAME_DATA.exp == lormevex.GAME_DATA.endExp) {
 			levelRatio.text = "100%";
@@ -129,13 +129,13 @@ public class MainTitleBar : MonoBehaviour {
 		
 		goldIncreaseStep = (newGold-oldGold)/10; 
 
-		int scale = 1;
+		int sign = 1;
 		if(newGold - oldGold < 0){
-			scale = -1;
+			sign = -1;
 		}
 		// Any change under 100, up or down, moves 5 per frame.
-		if(goldIncreaseStep * scale < 10){
-			goldIncreaseStep = 5 * scale;
+		if(goldIncreaseStep * sign < 10){
+			goldIncreaseStep = 5 * sign;
 		}
 		SoundManager.instance.Play(lobbyMain.uiSound[3]);
 	}

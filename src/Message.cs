@@ -98,28 +98,28 @@ public class Message : MonoBehaviour {
 			
 			// The text before the first ':' of orgMsg chooses the row type. SYSTEM rows have no
 			// photo, and that makes RemoveGrid keep them.
-			string temp = msg.orgMsg.Split(':')[0];
+			string msgPrefix = msg.orgMsg.Split(':')[0];
 			
 			grid.receiveHeartBtn2.SetActiveRecursively(false);
 			grid.receiveHeartBtn.SetActiveRecursively(false);
 			grid.receiveSystemGiftBtn.SetActiveRecursively(false);
-			if(temp == "XMAS"){
+			if(msgPrefix == "XMAS"){
 				grid.nickNameText.text = gu.f_Nick + nameTailString;
 				grid.msgText.text = receiveString[2];
 				grid.xmasBtn.SetActiveRecursively(true);
-			}else if(temp == "NEWYR"){
+			}else if(msgPrefix == "NEWYR"){
 				grid.nickNameText.text = gu.f_Nick + nameTailString;
 				grid.msgText.text = receiveString[3];
 				grid.newyearBtn.SetActiveRecursively(true);
-			}else if(temp == "VALEN"){
+			}else if(msgPrefix == "VALEN"){
 				grid.nickNameText.text = gu.f_Nick + nameTailString;
 				grid.msgText.text = receiveString[4];
 				grid.valentineBtn.SetActiveRecursively(true);
-			}else if(temp == "WHDAY"){
+			}else if(msgPrefix == "WHDAY"){
 				grid.nickNameText.text = gu.f_Nick + nameTailString;
 				grid.msgText.text = receiveString[5];
 				grid.whitedayBtn.SetActiveRecursively(true);
-			}else if(temp == "LIFE2"){
+			}else if(msgPrefix == "LIFE2"){
 				grid.nickNameText.text = gu.f_Nick + nameTailString;
 				grid.msgText.text = receiveString[0];
 				
@@ -193,16 +193,16 @@ public class Message : MonoBehaviour {
 		if(gridList == null) {
 			return;
 		}
-		ArrayList arr = new ArrayList();
+		ArrayList keptGrids = new ArrayList();
 		foreach(MessageGrid gr in gridList){
 			if(gr != null && gr.photo.active == true){
 				gr.gameObject.active = true;
 				DestroyImmediate(gr.gameObject);
 			}else if(gr != null){
-				arr.Add(gr);
+				keptGrids.Add(gr);
 			}
 		}
-		gridList = arr;
+		gridList = keptGrids;
 	}
 
 	private void SetGrid(int gridCount){

@@ -22,15 +22,15 @@ public class NumberSet : MonoBehaviour {
 	width = 22;
 	oldX = gameObject.transform.position.x;
 		for(int i=0;i < length;i++){
-			tk2dAnimatedSprite temp =(tk2dAnimatedSprite) Object.Instantiate(numberSet);
-			numberArray[i] = temp;
-			temp.transform.parent = gameObject.transform;
-			temp.name = gameObject.name+i;
+			tk2dAnimatedSprite digit =(tk2dAnimatedSprite) Object.Instantiate(numberSet);
+			numberArray[i] = digit;
+			digit.transform.parent = gameObject.transform;
+			digit.name = gameObject.name+i;
 			// Digit i sits i steps left of the anchor, so index 0 is the ones digit; with spacing
 			// 2, step is 24.
-			temp.transform.position = new Vector3(transform.position.x+(i*-(width+spacing)),transform.position.y,transform.position.z);
-			temp.SetFrame(0);
-			temp.renderer.enabled = false;
+			digit.transform.position = new Vector3(transform.position.x+(i*-(width+spacing)),transform.position.y,transform.position.z);
+			digit.SetFrame(0);
+			digit.renderer.enabled = false;
 		}
 	}
 	
@@ -42,15 +42,15 @@ public class NumberSet : MonoBehaviour {
 		if(number<0) number=0;
 		string value = number.ToString();
 		for(int i=0;i < length;i++){
-			tk2dAnimatedSprite obj = numberArray[i];
+			tk2dAnimatedSprite digit = numberArray[i];
 				if(i < value.Length){
 						// Reading from the string's end matches digit i to sprite i. Digits beyond
 						// length are never drawn.
-						obj.SetFrame(int.Parse(value[value.Length-1-i].ToString()));
-						obj.renderer.enabled=true;
+						digit.SetFrame(int.Parse(value[value.Length-1-i].ToString()));
+						digit.renderer.enabled=true;
 				}else{
-						 obj = numberArray[i];
-						obj.renderer.enabled=false;
+						 digit = numberArray[i];
+						digit.renderer.enabled=false;
 					}
 		}
 		float movingX =0;
@@ -72,8 +72,8 @@ public class NumberSet : MonoBehaviour {
 	
 	void visible(bool isShow){
 	for(int i=0;i < length;i++){
-			tk2dAnimatedSprite obj = numberArray[i];
-			obj.renderer.enabled=isShow;
+			tk2dAnimatedSprite digit = numberArray[i];
+			digit.renderer.enabled=isShow;
 		}
 	}
 }

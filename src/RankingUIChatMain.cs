@@ -180,14 +180,14 @@ public class RankingUIChatMain : MonoBehaviour {
             }
         }
 
-        lormevex.GameUser GameUser = new lormevex.GameUser();
-        GameUser.userID = "addUserSecretUid";
-        GameUser.f_Nick = addFriendString[0];
-        GameUser.image_url = string.Empty;
+        lormevex.GameUser addFriendUser = new lormevex.GameUser();
+        addFriendUser.userID = "addUserSecretUid";
+        addFriendUser.f_Nick = addFriendString[0];
+        addFriendUser.image_url = string.Empty;
         
         // A sentinel "add friend" row is always appended last, after the rank is computed, so it
         // never affects myRank.
-        ranking.Add(GameUser);
+        ranking.Add(addFriendUser);
 
 
 		rankingUIGrid.setData(ranking.ConvertAll(convertGameUserToObject));
@@ -196,7 +196,7 @@ public class RankingUIChatMain : MonoBehaviour {
     
     private System.Object convertGameUserToObject(lormevex.GameUser gu)
     {
-        return (System.Object)gu;
+        return gu;
     }
 
 	/// <summary>

@@ -124,13 +124,13 @@ public class RankingUIMain : MonoBehaviour {
             }
         }
 
-        lormevex.GameUser GameUser = new lormevex.GameUser();
-        GameUser.userID = "addUserSecretUid";
-        GameUser.f_Nick = addFriendString[0];
-        GameUser.image_url = string.Empty;
+        lormevex.GameUser addFriendUser = new lormevex.GameUser();
+        addFriendUser.userID = "addUserSecretUid";
+        addFriendUser.f_Nick = addFriendString[0];
+        addFriendUser.image_url = string.Empty;
         
         // The add-friend row is appended after the rank scan, so it is never counted as a rank.
-        ranking.Add(GameUser);
+        ranking.Add(addFriendUser);
 
 
 		rankingUIGrid.setData(ranking.ConvertAll(convertGameUserToObject));
@@ -139,7 +139,7 @@ public class RankingUIMain : MonoBehaviour {
     
     private System.Object convertGameUserToObject(lormevex.GameUser gu)
     {
-        return (System.Object)gu;
+        return gu;
     }
 
 	void SetGrid(int gridCount){

@@ -69,11 +69,11 @@ public class Setting : MonoBehaviour {
 	
 	public void UpdateCheckbox(){
 		// A missing key reads as 0, so both options start unchecked until set to 1.
-		float a = PlayerPrefs.GetFloat("BgmVolume");
-		float b = PlayerPrefs.GetFloat("EffectVolume");
+		float bgmVolume = PlayerPrefs.GetFloat("BgmVolume");
+		float effectVolume = PlayerPrefs.GetFloat("EffectVolume");
 
 		// Any stored value below 1 counts as off.
-		if (a < 1f){
+		if (bgmVolume < 1f){
 			musicCheckbox.isChecked = false;
 			GameData.isMusicOn = false;	
 		}else{
@@ -81,7 +81,7 @@ public class Setting : MonoBehaviour {
 			GameData.isMusicOn = true;
 		}
 		
-		if (b < 1f){
+		if (effectVolume < 1f){
 			soundCheckbox.isChecked = false;
 			GameData.isSoundOn = false;			
 		}else{

@@ -61,12 +61,12 @@ public class StartBtn : MonoBehaviour
 		
 		lobbyMain.errorPopUp.Waiting(10.0f, true);
 		
-		int tempInt = lormevex.GAME_DATA.life;
+		int lifeCount = lormevex.GAME_DATA.life;
 		// Life is clamped to 6 so it can index the six heart slots; e.g. life 9 becomes 6.
-		if(tempInt > 5) tempInt = 6;
+		if(lifeCount > 5) lifeCount = 6;
 		
 		
-		if(tempInt <= 0 && GameData.IsPhone() == true && GameData.isWithFriendGame == false)//하트 0개인데 모바일일 경우 하트 충전 팝업 띄우고 returnl
+		if(lifeCount <= 0 && GameData.IsPhone() == true && GameData.isWithFriendGame == false)//하트 0개인데 모바일일 경우 하트 충전 팝업 띄우고 returnl
 		{
 			lobbyMain.SetMoreHeartPopUp();
 			return;
@@ -75,13 +75,13 @@ public class StartBtn : MonoBehaviour
 		itemShopMain.isClickStartBtn = true; 
 		lobbyMain.SendStartGame();
 		
-		useTimeHeartCount = tempInt;
+		useTimeHeartCount = lifeCount;
 		
 		enabled = false;
 		
 		if(GameData.IsPhone() == true && GameData.isWithFriendGame == false)
 		{
-			// On a phone outside friend games, reaching here means tempInt is at least 1, so the
+			// On a phone outside friend games, reaching here means lifeCount is at least 1, so the
 			// index is 0..5.
 			go = heartSlot.hearts[useTimeHeartCount -1];
 			go.active = true;

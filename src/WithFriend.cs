@@ -148,11 +148,11 @@ public class WithFriend : MonoBehaviour {
 	}
 
 	public void RemoveGrid() {
-			foreach (FriendRankingGrid go in gridList) {
+			foreach (FriendRankingGrid grid in gridList) {
 				// Reactivated before Destroy so the object is not left inactive during its last
 				// frame.
-				go.gameObject.active = true;
-				GameObject.Destroy (go.gameObject);
+				grid.gameObject.active = true;
+				GameObject.Destroy (grid.gameObject);
 			}
 		// A fresh list drops references to the destroyed rows.
 		gridList = new ArrayList();

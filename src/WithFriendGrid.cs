@@ -79,10 +79,9 @@ public class WithFriendGrid : MonoBehaviour {
 			LobbyMain.instance.SetWithFriendResult();
 		}
 		
-		int life = lormevex.GAME_DATA.life;
 		// On a phone with zero lives the request has already been sent before the more-hearts
 		// popup opens.
-		if (life == 0 && GameData.IsPhone()) {
+		if (lormevex.GAME_DATA.life == 0 && GameData.IsPhone()) {
 			LobbyMain.instance.SetMoreHeartPopUp();
 			return;
 		}
