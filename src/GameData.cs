@@ -184,11 +184,11 @@ public static class GameData
 	public static string GetRankingString() 
 	{
 		string str = ChatPlusRankingMsg.INTRO_MSG;
-		System.Collections.Generic.List<global::lormevex.GameUser> rankingList = global::lormevex.GAME_DATA.getFriendRanking();
+		System.Collections.Generic.List<lormevex.GameUser> rankingList = lormevex.GAME_DATA.getFriendRanking();
 		string goodStr = string.Empty;
 		string badStr = string.Empty;
 		for (int j = 0; j < rankingList.Count; j++) {
-			global::lormevex.GameUser tmpUser = rankingList[j];
+			lormevex.GameUser tmpUser = rankingList[j];
 			// This format prints nothing for 0, hence the "0" fallback below. 1234567 becomes
 			// "1,234,567" with the culture's group separator.
 			string scoreStr = string.Format("{0:###,###,###}", tmpUser.recentScore);
@@ -216,9 +216,9 @@ public static class GameData
 	public static bool CheckNoScore() {
 		// True for an empty list, or when no recentScore is above 0.
 		bool isNoScore = true;
-		System.Collections.Generic.List<global::lormevex.GameUser> rankingList = global::lormevex.GAME_DATA.getFriendRanking();
+		System.Collections.Generic.List<lormevex.GameUser> rankingList = lormevex.GAME_DATA.getFriendRanking();
 		for (int j = 0; j < rankingList.Count; j++) {
-			global::lormevex.GameUser tmpUser = rankingList[j];
+			lormevex.GameUser tmpUser = rankingList[j];
 			if( tmpUser.recentScore > 0 ) isNoScore = false;
 		}
 		return isNoScore;

@@ -33,7 +33,7 @@ public class Logo : MonoBehaviour {
 		// A 1136-pixel-high iPhone screen gets a forced 640x1136 camera resolution.
 		if (Application.platform == RuntimePlatform.IPhonePlayer && Screen.height == 1136)
 		{
-			ctk2dCamera.forceResolution = new Vector2((640), (1136));
+			ctk2dCamera.forceResolution = new Vector2(640, 1136);
 		}
 	}
 	
